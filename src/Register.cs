@@ -1,0 +1,95 @@
+using System;
+using System.Data;
+using System.Data.SqlClient;
+using System.Xml.Serialization;
+using Bralerio.Shared.DataAccess;
+using Bralerio.Shared.VMGold;
+
+namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
+{
+    internal class Register
+    {
+        private DataLib dataLibrary = null;
+        internal Register(DataLib dataLib)
+        {
+            dataLibrary = dataLib;
+        }
+
+        /// <summary>
+        /// Registers a customer and returns the procedure's output flag; the row must contain Name,
+        /// MobNo, Email, Password and output columns.
+        /// </summary>
+        internal bool SaveMaster(DataRow Register)
+        {
+            bool Iresult = false;
+            string strSQL = "";
+            IDbConnection con = null;
+            int Described;
+
+            try
+            {
+                IDbDataParameter[] arParms = new IDbDataParameter[5];
+                con = dataLibrary.GetConnection();
+
+                strSQL = DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner +
+               ".SpInsertUcRegiData";
+
+                arParms[0] = new SqlParameter("@Name", SqlDbType.VarChar);
+
+                arParms[1] = new SqlParameter("@MobNo", SqlDbType.VarChar);
+                arParms[2] = new SqlParameter("@Email", SqlDbType.VarChar);
+                arParms[3] = new SqlParameter("@Password", SqlDbType.VarChar);
+                arParms[4] = new SqlParameter("@output", SqlDbType.Bit);
+
+
+                arParms[0].Value = Register["Name"];
+                arParms[1].Value = Register["MobNo"];
+                arParms[2].Value = Register["Email"];
+                arParms[3].Value = Register["Password"];
+         
+                // The output parameter is InputOutput, so the row must supply a starting value as
+                // well as receiving the result.
+                arParms[4].Value = Register["output"];
+                arParms[4].Direction = ParameterDirection.InputOutput;
+
+
+
+
+                // Unlike the other calls, this one passes the connection explicitly.
+                dataLibrary.ExecuteDataset(con, CommandType.StoredProcedure, strSQL, arParms);
+
+                // The flag is read only after execution, when the procedure has set it; a null
+                // value converts to 0 and so to false.
+                Described =Convert.ToInt32(arParms[4].Value);
+                Iresult = Convert.ToBoolean(Described);
+
+            }
+
+
+            catch (SqlException)
+            {
+                throw;
+            }
+
+            catch (System.Data.OleDb.OleDbException)
+            {
+                throw;
+            }
+
+            catch
+            {
+                throw;
+            }
+            finally
+            {
+                // Nothing to do here
+            }
+
+
+            return Iresult;
+
+        }
+
+
+    }
+}

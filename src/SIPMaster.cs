@@ -1,0 +1,166 @@
+using System.Data;
+using Bralerio.Shared.DataAccess;
+using Bralerio.Shared;
+using Bralerio.Shared.VMGold.MF;
+using Bralerio.Shared.VMGold;
+using Bralerio.AppServices.DataAccess.IDAL.VMGold;
+
+namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
+{
+    /// <summary>
+    /// Data-access facade for the SIP master: each member builds a fresh SIP on the shared DataLib
+    /// and passes the call straight through, so this class holds no state between calls.
+    /// </summary>
+    public class SIPMaster : IDEMasterDALNew, IDEMasterDAL
+    {
+
+        #region Data Members
+
+        private DataLib dataLibrary = null;
+
+        #endregion
+
+        #region constructor
+        public SIPMaster(DataLib dataLib)
+        {
+            this.dataLibrary = dataLib;
+        }
+        #endregion
+
+        #region IDEMasterDA Members
+
+        /// <summary>
+        /// Returns whatever SIP.GetLookUpViewData returns; exceptions are rethrown unchanged and
+        /// the local reference is only cleared in finally.
+        /// </summary>
+        public DataSet GetLookUpViewData(Bralerio.Shared.DBParameters parameters)
+        {
+            SIP sIP = null;
+            try
+            {
+                sIP = new SIP(this.dataLibrary);
+                return sIP.GetLookUpViewData(parameters);
+            }
+            catch
+            {
+                throw;
+            }
+            finally
+            {
+                sIP = null;
+            }
+        }
+        /// <summary>
+        /// Always reads as null and ignores assignments, so filters set by callers have no effect
+        /// on this master.
+        /// </summary>
+        public DBParameters FilterParameters
+        {
+            get
+            {
+                return null;
+            }
+            set
+            {
+
+            }
+        }
+        /// <summary>
+        /// Uniqueness is checked under the SIP master kind; this only reads, nothing is saved here.
+        /// </summary>
+        public bool ValidateMaster(DataRow sipRow)
+        {
+            DEMasterValidate masterValidate = null;
+            try
+            {
+                masterValidate = new DEMasterValidate(this.dataLibrary);
+                return masterValidate.CheckUniqueValidation(sipRow, MFDEMasters.SIP);
+            }
+            catch
+            {
+                throw;
+            }
+            finally
+            {
+                masterValidate = null;
+            }
+        }
+
+        public DataRow GetMasterRow(object sipID)
+        {
+            SIP sIP = null;
+            try
+            {
+                sIP = new SIP(this.dataLibrary);
+                return sIP.GetMasterRow(sipID);
+            }
+            catch
+            {
+                throw;
+            }
+            finally
+            {
+                sIP = null;
+            }
+        }
+
+        public bool DeleteMaster(object sipID)
+        {
+            SIP sIP = null;
+            try
+            {
+                sIP = new SIP(this.dataLibrary);
+                return sIP.DeleteMaster(sipID);
+            }
+            catch
+            {
+                throw;
+            }
+            finally
+            {
+                sIP = null;
+            }
+        }
+
+        /// <summary>
+        /// Any transaction handling and rollback belong to SIP.SaveMaster; this wrapper adds none.
+        /// </summary>
+        public bool SaveMaster(DataRow sipRow)
+        {
+            SIP sIP = null;
+
+            try
+            {
+                sIP = new SIP(this.dataLibrary);
+                return sIP.SaveMaster(sipRow);
+            }
+            catch
+            {
+                throw;
+            }
+            finally
+            {
+                sIP = null;
+            }
+        }
+
+        public System.Data.DataTable GetMasterKeyData(string sortColumn)
+        {
+            SIP sIP = null;
+            try
+            {
+                sIP = new SIP(this.dataLibrary);
+                return sIP.GetMasterKeyData(sortColumn);
+            }
+            catch
+            {
+                throw;
+            }
+            finally
+            {
+                sIP = null;
+            }
+        }
+        #endregion
+    }
+}
