@@ -44,7 +44,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 			try
 			{
 				brokerageMasterValidation = new DEMasterValidate(this.dataLibrary);
-				return ( brokerageMasterValidation.CheckUniqueValidation(brokerageRow,MFDEMasters.Brokerage));
+				return ( brokerageMasterValidation.CheckUniqueValidation(brokerageRow,MFDEMasters.BrokerageEntry));
 			}
 			catch
 			{

@@ -7,7 +7,6 @@ using Bralerio.AppServices.Exception;
 using Bralerio.AppServices.DataAccess.IDAL.VMGold;
 
 using System.Data.SqlClient;
-using Bralerio.AppServices.BusinessLogic.VMGold.MF.CommonLib;
 
 namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 {

@@ -1,20 +1,14 @@
 using System;
 using System.Text;
 using System.Data;
-using SqlAppDB = Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.SQLServerAppDB;
-using VMGold.AppServices.DataAccess.IDAL;
-using CUtilityBase = Bralerio.AppServices.CommonLibrary.DataValidate.CUtilityBase;
 using SqlClient = System.Data.SqlClient;
 using DataLib = Bralerio.Shared.DataAccess.DataLib;
 using StringLib = Bralerio.Shared.StringLibrary;
 using DateLibrary = Bralerio.Shared.DateLibrary;
-using AppTranLib = Bralerio.Shared.VMGold.AppTransaction;
 using AppException = Bralerio.AppServices.Exception;
 using AppErrorTypes = Bralerio.AppServices.Exception.ErrorTypes;
 using AppErrorSeverityTypes = Bralerio.AppServices.Exception.SeverityTypes;
 using MFCommon = Bralerio.Shared.VMGold.MF;
-using CommonMFEntry = Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.CommonMFEntry;
-using MFExceptionWrapper = Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.MFExceptionWrapper;
 using DBSettings = Bralerio.Shared.VMGold.DBSettings;
 namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 {

@@ -1,10 +1,7 @@
 using System;
 using System.Data;
 using SqlClient = System.Data.SqlClient;
-using VMGold.AppServices.DataAccess.IDAL;
-using CUtilityBase = Bralerio.AppServices.CommonLibrary.DataValidate.CUtilityBase;
 using DataLib = Bralerio.Shared.DataAccess.DataLib;
-using AppTranLib = Bralerio.Shared.VMGold.AppTransaction;
 using AppException = Bralerio.AppServices.Exception;
 using AppErrorTypes = Bralerio.AppServices.Exception.ErrorTypes;
 using AppErrorSeverityTypes = Bralerio.AppServices.Exception.SeverityTypes;

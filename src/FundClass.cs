@@ -31,7 +31,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 			{
 				deMasterValidate = new DEMasterValidate(this.dataLibrary);
 
-				return deMasterValidate.CheckUniqueValidation(fundClassRow, Shared.VMGold.MF.MFDEMasters.FundClass);
+				return deMasterValidate.CheckUniqueValidation(fundClassRow, Shared.VMGold.MF.MFDEMasters.FundClassType);
 			}
 			catch
 			{
@@ -239,7 +239,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
 				sqlScript.Append("EXECUTE " + DBSettings.AppDBName(this.dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spFundClassSave " + code + ",");
 
-				sqlScript.Append("'" + StringLibrary.ConvertToEscapeQuote(Convert.ToString(fundClassRow["FundClasDesc"]),"'","''")+"',");
+				sqlScript.Append(StringLibrary.ConvertToEscapeQuote(Convert.ToString(fundClassRow["FundClasDesc"]),"'","'") + ",");
 				sqlScript.Append(Convert.ToInt32(fundClassRow["FundCateID"]));
 
 				this.dataLibrary.ExecuteNonQuery(CommandType.Text,sqlScript.ToString());

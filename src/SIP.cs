@@ -389,7 +389,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                         if (sipStartDate < DateTime.Today)
                         {
                             dbParameters = SetDBParametersForSIP(sipRow);
-                            oStatus = createTransactions.SavePreviousTransactions(trans, MFDEMasters.msSip, dbParameters);
+                            oStatus = createTransactions.SavePreviousTransactions(trans, MFDEMasters.SIPEntry, dbParameters);
                         }
                         else
                             commonMethods.UpdateSIPNextDate(trans, sipStartDate, sipID);
@@ -450,9 +450,9 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 // Commit comes before the IsPartiallySave flag is set, so the flag is only set on
                 // a row whose changes are committed.
                 trans.Commit();
-                if (oStatus == Bralerio.Shared.VMGold.MF.SaveTransactionStatus.OK)
+                if (oStatus == Bralerio.Shared.VMGold.MF.SaveTransactionStatus.PartiallySaved)
                 {
-                    // Set only when SavePreviousTransactions returned OK. oStatus stays Pending on
+                    // Set only when SavePreviousTransactions returned PartiallySaved. oStatus stays Pending on
                     // every other path.
                     sipRow["IsPartiallySave"] = true;
                 }

@@ -74,7 +74,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             try
             {
                 masterValidate = new DEMasterValidate(this.dataLibrary);
-                return masterValidate.CheckUniqueValidation(sipRow, MFDEMasters.SIP);
+                return masterValidate.CheckUniqueValidation(sipRow, MFDEMasters.SIPEntry);
             }
             catch
             {

@@ -5,9 +5,7 @@ using Bralerio.Shared;
 using Bralerio.Shared.DataAccess;
 using Bralerio.Shared.VMGold;
 using Bralerio.Shared.VMGold.MF;
-using Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.CommonLib;
 using Bralerio.AppServices.Exception;
-using Bralerio.AppServices.BusinessLogic.VMGold.MF.CommonLib;
 
 
 namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
@@ -121,7 +119,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         private DBParameters dbParametersInward = null;
         private DBParameters dbParametersOutward = null;
         private bool isPlanDateBackDated = false;
-        private TransactionValidate transactionValidateMaster = null;
 
         private Bralerio.Shared.DataAccess.DataLib dataLibrary = null;
         #endregion
@@ -237,8 +234,8 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 //Initialises a new SqlTransaction object.
                 trans = conn.BeginTransaction();
 
-                //Initialise a SaveTransactionStatus as Success
-                saveTransactionStatus = SaveTransactionStatus.Success;
+                //Initialise a SaveTransactionStatus as FullySaved
+                saveTransactionStatus = SaveTransactionStatus.FullySaved;
 
                 //Save the Data in the MF_STP table
                 result = this.SaveSTPData(stpRow, trans);
@@ -289,7 +286,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                             dbParameters = this.SetDBParametersForSTP(stpRow);
 
                             //Save transaction
-                            saveTransactionStatus = createTransactions.SavePreviousTransactions(trans, MFDEMasters.STP, dbParameters);
+                            saveTransactionStatus = createTransactions.SavePreviousTransactions(trans, MFDEMasters.STPEntry, dbParameters);
                         }
                         else
                         {

@@ -71,7 +71,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             try
             {
                 masterValidate = new DEMasterValidate(this.dataLibrary);
-                return masterValidate.CheckUniqueValidation(stpRow, MFDEMasters.STP);
+                return masterValidate.CheckUniqueValidation(stpRow, MFDEMasters.STPEntry);
             }
             catch
             {

@@ -179,7 +179,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
         private Shared.DBParameters dbParametersOutward = null;
 
-        private TransactionValidate transactionValidateMaster = null;
 
         #endregion
 
@@ -354,7 +353,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
                             // Recursively save previous transaction till the current date
                             dbParameters = SetDBParametersForSWP(swpRow);
-                            saveTransactionsStatus = createTransactions.SavePreviousTransactions(trans, MFDEMasters.SWP, dbParameters);
+                            saveTransactionsStatus = createTransactions.SavePreviousTransactions(trans, MFDEMasters.SWPEntry, dbParameters);
                         }
                         else
                         {

@@ -75,7 +75,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             {
                 validate = new DEMasterValidate(dataLibrary);
 
-                return validate.CheckUniqueValidation(swpRow, MFDEMasters.SWP);
+                return validate.CheckUniqueValidation(swpRow, MFDEMasters.SWPEntry);
             }
             catch
             {
