@@ -128,22 +128,16 @@ namespace SqlServerStandIn
             Proc("spGroupMembersCountGet", c => Scalar(Rows("GroupMember").Length));
             Proc("SpInsertUcRegiData", c =>
             {
-                bool signUp = c.Count == 5;
-                if (signUp && Rows("Registration").Any(row => Same(row["MobNo"], c[1]) || Same(row["Email"], c[2])))
+                if (c.Count == 5)
                 {
-                    c.Out(4, 0);
+                    // Sign-up: Name, MobNo, Email, Password, @output.
+                    bool registered = Rows("Registration").Any(row => Same(row["MobNo"], c[1]) || Same(row["Email"], c[2]));
+                    if (!registered)
+                        Add("Registration", "Name", c[0], "MobNo", c[1], "Email", c[2], "Password", c[3]);
+                    c.Out(4, registered ? 0 : 1);
                     return None;
                 }
-                Add("Registration", "Name", c[0], "MobNo", c[1], "Email", c[2], "Password", c[3]);
-                if (signUp)
-                {
-                    c.Out(4, 1);
-                    return None;
-                }
-                DataRow registration = Rows("Registration").Last();
-                registration["Pincode"] = c[4];
-                registration["City"] = c[8];
-                registration["StateID"] = c[9];
+                Add("Registration", "Name", c[0], "MobNo", c[1], "Email", c[2], "Password", c[3], "Pincode", c[4], "City", c[8], "StateID", c[9]);
                 int groupID = NextKey("CustGroup", "GroupID");
                 Add("CustGroup", "GroupID", groupID, "GroupCode", c[5], "GroupName", c[6]);
                 c.Out(7, groupID);
@@ -162,15 +156,15 @@ namespace SqlServerStandIn
             });
 
             // 6. Distributor
-            Master("Distributor", "DistID", "spDistributorGetKeyRows", "spDistributorGetRow", "spDistributorTransactionCount");
-            procedures["spDistributorGetRow"] = c =>
+            Proc("spDistributorGetKeyRows", c => KeyRows("Distributor", "DistID", c));
+            Proc("spDistributorGetRow", c =>
             {
                 DataTable row = Project("Distributor", Where("Distributor", "DistID", c.Int(0)));
                 row.Columns.Add("AMCIDs", typeof(object));
                 foreach (DataRow distributor in row.Rows)
                     distributor["AMCIDs"] = string.Join("~", Where("EmpanelledAMC", "DistID", c.Int(0)).Select(mapping => mapping["AMCID"]));
                 return new[] { row };
-            };
+            });
             Proc("spDistributorSave", c =>
             {
                 bool codeInUse = Others("Distributor", "DistID", c[5], "DistCode", c[1]).Length > 0;
@@ -193,7 +187,7 @@ namespace SqlServerStandIn
                 Table("EmpanelledAMC").AcceptChanges();
                 return None;
             });
-            procedures["spDistributorTransactionCount"] = c =>
+            Proc("spDistributorTransactionCount", c =>
             {
                 bool hasTransactions = Where("Transaction", "DistID", c[0]).Length > 0;
                 c.Out(1, hasTransactions ? "Distributor has transactions. It cannot be deleted." : "");
@@ -203,7 +197,7 @@ namespace SqlServerStandIn
                     Delete("EmpanelledAMC", "DistID", c[0]);
                 }
                 return None;
-            };
+            });
 
             // 7. Dividend
             Master("Dividend", "DiviID", "spDividendGetKeyRows", "spDividendGetRow", "spDividendDelete", "spDividendSave", "DiviID FundID RecoDate DiviRate CorpDiviRate DiviAmou CorpDiviAmou ModiBy -");
@@ -231,11 +225,7 @@ namespace SqlServerStandIn
             Proc("spFundClassCheckUnique", c => Scalar(Others("FundClass", "FundClasID", c[2], "FundClasDesc", c[0], "FundCateID", c[1]).Length));
 
             // 10 and 11. Rebalancing request, risk appetite and rebalancer data
-            Proc("SpSaveRebaPortLog", c =>
-            {
-                int logID = Save("RebaPortLog", "LogID", new Call(this, new List<object> { 0 }.Concat(Enumerable.Range(0, 8).Select(i => c[i])).ToList(), null), "LogID RequestID APIKey InputInfo type UserId Url GroupID MembID");
-                return GetRow("RebaPortLog", "LogID", logID);
-            });
+            Proc("SpSaveRebaPortLog", c => GetRow("RebaPortLog", "LogID", Save("RebaPortLog", "LogID", c, "RequestID APIKey InputInfo type UserId Url GroupID MembID")));
             Proc("SpSaveRiskApp", c =>
             {
                 foreach (DataRow row in Where("RiskApp", "GroupID", c[0]).Where(row => Same(row["MembID"], c[1])))
@@ -251,8 +241,9 @@ namespace SqlServerStandIn
             Proc("spRiderCheckUnique", c => CountOthers(c, "Rider", "RideID", 2, "InsuID", c[0], "RideName", c[1]));
 
             // 14. SIP
-            Master("SIP", "SIPID", "spSIPGetKeyRows", "spSIPGetRow", "spSIPDelete");
-            procedures["spSIPDelete"] = c => { Delete("SIPDetail", "SIPID", c.Int(0)); return Delete("SIP", "SIPID", c.Int(0)); };
+            Proc("spSIPGetKeyRows", c => KeyRows("SIP", "SIPID", c));
+            Proc("spSIPGetRow", c => GetRow("SIP", "SIPID", c.Int(0)));
+            Proc("spSIPDelete", c => { Delete("SIPDetail", "SIPID", c.Int(0)); return Delete("SIP", "SIPID", c.Int(0)); });
             Proc("spSIPSave", c => SavePlan(c, "SIP", "SIPID", SipSave));
             Proc("spSIPDetaSave", c => { Add("SIPDetail", "SIPID", c[0], "DueDate", c[1]); return None; });
             Proc("spSIPDetaDelete", c => Delete("SIPDetail", "SIPID", c.Int(0)));
@@ -309,7 +300,7 @@ namespace SqlServerStandIn
             Proc("spSubBrokCateSaveRow", c =>
             {
                 DataRow rule = Where("SubBrokCateRule", "CateID", c[0]).FirstOrDefault(row => ToDate(row["WEFDate"]) == c.Date(1));
-                Save("SubBrokCateRule", "RuleID", new Call(this, new List<object> { rule == null ? 0 : rule["RuleID"] }.Concat(Enumerable.Range(0, 7).Select(i => c[i])).ToList(), null), "RuleID CateID WEFDate EquiAUM HybrAUM DebtAUM LiquAUM TotaAUM");
+                Save("SubBrokCateRule", "RuleID", c, "CateID WEFDate EquiAUM HybrAUM DebtAUM LiquAUM TotaAUM", rule?["RuleID"]);
                 return None;
             });
             Proc("spSubBrokCateGetRow", c => new[] { Project("SubBrokCateRule", Rows("SubBrokCateRule").Where(row => ToDate(row["WEFDate"]) == c.Date(0))) });

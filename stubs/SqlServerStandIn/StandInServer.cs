@@ -79,7 +79,7 @@ namespace SqlServerStandIn
             if (commandType == CommandType.StoredProcedure)
             {
                 name = commandText.Trim();
-                call = new Call(this, parameters.Select(p => p.Value).ToList(), parameters);
+                call = new Call(parameters.Select(p => p.Value).ToList(), parameters);
             }
             else
             {
@@ -90,7 +90,7 @@ namespace SqlServerStandIn
                 if (!execute.Success)
                     throw new StandInException("Incorrect syntax near '" + commandText.Trim() + "'.");
                 name = execute.Groups["name"].Value;
-                call = new Call(this, ParseArgs(execute.Groups["args"].Value, parameters), null);
+                call = new Call(ParseArgs(execute.Groups["args"].Value, parameters), null);
             }
 
             name = name.Substring(name.LastIndexOf('.') + 1);
@@ -173,28 +173,22 @@ namespace SqlServerStandIn
         internal DataRow[] Where(string table, string column, object value) => Rows(table).Where(row => Same(row[column], value)).ToArray();
 
         /// <summary>
-        /// The rows as a table of their own, with all columns or the named ones.
+        /// The rows as a table of their own, with the named columns.
         /// </summary>
         internal static DataTable Project(IEnumerable<DataRow> rows, params string[] columns)
         {
             DataTable result = new DataTable();
-            List<DataRow> list = rows.ToList();
-
-            return Copy(list.Count > 0 ? list[0].Table : null, list, columns, result);
-        }
-
-        internal DataTable Project(string table, IEnumerable<DataRow> rows) => Copy(Table(table), rows.ToList(), new string[0], new DataTable(table));
-
-        private static DataTable Copy(DataTable source, List<DataRow> rows, string[] columns, DataTable result)
-        {
-            if (columns.Length == 0 && source != null)
-                columns = source.Columns.Cast<DataColumn>().Select(c => c.ColumnName).ToArray();
             foreach (string column in columns)
                 result.Columns.Add(column, typeof(object));
             foreach (DataRow row in rows)
                 result.Rows.Add(columns.Select(column => row[column]).ToArray());
             return result;
         }
+
+        /// <summary>
+        /// Rows of the table as a table of their own, with all its columns.
+        /// </summary>
+        internal DataTable Project(string table, IEnumerable<DataRow> rows) => Project(rows, Table(table).Columns.Cast<DataColumn>().Select(column => column.ColumnName).ToArray());
 
         /// <summary>
         /// All rows ordered by the column in '[Col]' (]] for ]), or by the key for ''.
@@ -224,13 +218,15 @@ namespace SqlServerStandIn
         /// <summary>
         /// Stores argument i under the i-th name of the list ("-" skips it); a key of 0 or NULL inserts
         /// with the next key, any other replaces that row's values. Text in a ...Date column is
-        /// read as a date. The key goes back in the key's parameter when it is an output.
+        /// read as a date. A list without the key takes keyValue as the key. The key goes back in
+        /// the key's parameter when it is an output.
         /// </summary>
-        internal int Save(string table, string key, Call call, string columnList)
+        internal int Save(string table, string key, Call call, string columnList, object keyValue = null)
         {
             string[] columns = columnList.Split(' ').Select(column => column == "-" ? null : column).ToArray();
             int keyIndex = Array.IndexOf(columns, key);
-            int id = call.IsNull(keyIndex) ? 0 : call.Int(keyIndex);
+            keyValue = keyIndex >= 0 ? call[keyIndex] : keyValue ?? DBNull.Value;
+            int id = keyValue == DBNull.Value ? 0 : Convert.ToInt32(keyValue);
             DataRow row = id == 0 ? null : Where(table, key, id).FirstOrDefault();
 
             if (row == null)
@@ -312,14 +308,12 @@ namespace SqlServerStandIn
         private readonly List<object> args;
         private readonly List<DbParameter> outputs;
 
-        internal Call(StandInServer server, List<object> args, List<DbParameter> outputs)
+        internal Call(List<object> args, List<DbParameter> outputs)
         {
-            Server = server;
             this.args = args;
             this.outputs = outputs;
         }
 
-        internal StandInServer Server { get; }
         internal int Count => args.Count;
         internal object this[int i] => i < args.Count && args[i] != null ? args[i] : DBNull.Value;
         internal bool IsNull(int i) => this[i] == DBNull.Value;
