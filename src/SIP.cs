@@ -452,8 +452,8 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 trans.Commit();
                 if (oStatus == Bralerio.Shared.VMGold.MF.SaveTransactionStatus.PartiallySaved)
                 {
-                    // Set only when SavePreviousTransactions returned PartiallySaved. oStatus stays Pending on
-                    // every other path.
+                    // Set only when SavePreviousTransactions returned PartiallySaved, that is when it
+                    // could not create the transactions of every past due date.
                     sipRow["IsPartiallySave"] = true;
                 }
 

@@ -179,7 +179,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
         private Shared.DBParameters dbParametersOutward = null;
 
-
         #endregion
 
         private Bralerio.Shared.DBParameters dbParameters = null;
