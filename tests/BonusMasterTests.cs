@@ -22,7 +22,7 @@ namespace BackEnd.Tests
             SaveBonus(7, new DateTime(2024, 3, 15), 2);
             SaveBonus(9, new DateTime(2024, 1, 10), 5);
 
-            Assert.Equal(new object[] { 2, 1 }, Bonuses.GetMasterKeyData("RecoDate").Rows.Cast<DataRow>().Select(r => r["BonuID"]));
+            Assert.Equal(new object[] { 2, 1 }, Column(Bonuses.GetMasterKeyData("RecoDate"), "BonuID"));
             DataRow read = Bonuses.GetMasterRow(1);
             Assert.Equal(7, Convert.ToInt32(read["FundID"]));
             Assert.Equal(new DateTime(2024, 3, 15), Convert.ToDateTime(read["RecoDate"]));
@@ -32,7 +32,7 @@ namespace BackEnd.Tests
             Assert.Equal(3, Convert.ToInt32(Bonuses.GetMasterRow(1)["BonuRatiSecoValu"]));
 
             Assert.True(Bonuses.DeleteMaster(1));
-            Assert.Equal(new object[] { 2 }, Bonuses.GetMasterKeyData("").Rows.Cast<DataRow>().Select(r => r["BonuID"]));
+            Assert.Equal(new object[] { 2 }, Column(Bonuses.GetMasterKeyData(""), "BonuID"));
         }
 
         [Fact]

@@ -10,16 +10,6 @@ namespace BackEnd.Tests
 {
     public class FundMasterTests : StandInTest
     {
-        private static object[] Column(DataTable table, string column) => table.Rows.Cast<DataRow>().Select(row => row[column]).ToArray();
-
-        private static DBParameters Lookup(params object[] values)
-        {
-            DBParameters parameters = new DBParameters();
-            foreach (object value in values)
-                parameters.Add(new DBParameter("P" + parameters.Count(), value));
-            return parameters;
-        }
-
         private void SeedFunds()
         {
             server.Add("Fund", "FundID", 1, "FundName", "Alpha Equity", "AMCID", 5, "FundClasID", 1);

@@ -9,8 +9,6 @@ namespace BackEnd.Tests
 {
     public class InsuranceMasterTests : StandInTest
     {
-        private static object[] Column(DataTable table, string column) => table.Rows.Cast<DataRow>().Select(row => row[column]).ToArray();
-
         private DataRow SaveAgency(IDEMasterDAL agencies, int insurerID, string code, string name)
         {
             DataRow agency = Set(agencies.GetMasterRow(0), "InsuID", insurerID, "AgenInit", "AG", "AgenCode", code, "AgenType", (short)1,

@@ -58,16 +58,13 @@ namespace BackEnd.Tests
             Assert.True(Sips.SaveMaster(Sip(start, 'M', 2, 10)));
             Assert.True(Sips.SaveMaster(Set(Sip(start, 'M', 2, 10), "Amount", 500m)));
 
-            Assert.Equal(new object[] { 500m, 1000m }, Sips.GetMasterKeyData("Amount").Rows.Cast<DataRow>().Select(row => row["Amount"]));
+            Assert.Equal(new object[] { 500m, 1000m }, Column(Sips.GetMasterKeyData("Amount"), "Amount"));
             Assert.Equal(start, Convert.ToDateTime(Sips.GetMasterRow(1)["NextSIPDate"]));
             Assert.True(Sips.DeleteMaster(1));
             Assert.Single(Sips.GetMasterKeyData("").Rows);
             Assert.Equal(2, server.Rows("SIPDetail").Length);
 
-            DBParameters lookup = new DBParameters();
-            lookup.Add(new DBParameter("AMCID", 5));
-            lookup.Add(new DBParameter("TranDate", Today));
-            DataSet data = Sips.GetLookUpViewData(lookup);
+            DataSet data = Sips.GetLookUpViewData(Lookup(5, Today));
             Assert.Equal("F-10", data.Tables["FolioData"].Rows[0]["FoliNo"]);
             Assert.Equal("Alpha Equity", data.Tables["FundData"].Rows[0]["FundName"]);
         }
@@ -189,7 +186,7 @@ namespace BackEnd.Tests
             Swps.SaveMaster(Plan(Swps, start, 3, 1));
 
             Assert.False(Sips.ValidateMaster(Sips.GetMasterRow(1)));
-            Assert.False(Sips.ValidateMaster(Set(Sip(start, 'M', 3, 11))));
+            Assert.False(Sips.ValidateMaster(Sip(start, 'M', 3, 11)));
             Assert.Equal("Systematic Investment Plan details already exists.\n\nDo you want to continue?", Refusal(() => Sips.ValidateMaster(Sip(start, 'M', 3, 10))));
             Assert.False(Stps.ValidateMaster(Stps.GetMasterRow(1)));
             Assert.Equal("Systematic Transfer Plan details already exists.\n\nDo you want to continue?", Refusal(() => Stps.ValidateMaster(Plan(Stps, start, 3, 1))));
@@ -205,15 +202,12 @@ namespace BackEnd.Tests
             Stps.SaveMaster(Plan(Stps, start, 3, 1));
             Stps.SaveMaster(Set(Plan(Stps, start, 3, 1), "WithAmou", 300m));
 
-            Assert.Equal(new object[] { 2, 1 }, Stps.GetMasterKeyData("WithAmou").Rows.Cast<DataRow>().Select(row => row["STPID"]));
+            Assert.Equal(new object[] { 2, 1 }, Column(Stps.GetMasterKeyData("WithAmou"), "STPID"));
             Assert.Equal(start, Convert.ToDateTime(Stps.GetMasterRow(1)["NextSTPDate"]));
             Assert.True(Stps.DeleteMaster(1));
             Assert.Single(Stps.GetMasterKeyData("").Rows);
 
-            DBParameters lookup = new DBParameters();
-            lookup.Add(new DBParameter("AMCID", 5));
-            lookup.Add(new DBParameter("IsSweep", true));
-            DataSet data = Stps.GetLookUpViewData(lookup);
+            DataSet data = Stps.GetLookUpViewData(Lookup(5, true));
             Assert.Equal(new[] { "FolioData", "FundData", "TransferredFundData", "SweepFundData" }, data.Tables.Cast<DataTable>().Select(table => table.TableName));
             Assert.Equal("Alpha Equity", data.Tables["TransferredFundData"].Rows[0]["FundName"]);
         }
@@ -254,7 +248,7 @@ namespace BackEnd.Tests
             Swps.SaveMaster(Plan(Swps, start, 3, 1));
             Swps.SaveMaster(Set(Plan(Swps, start, 3, 1), "WithAmou", 300m));
 
-            Assert.Equal(new object[] { 2, 1 }, Swps.GetMasterKeyData("WithAmou").Rows.Cast<DataRow>().Select(row => row["SWPID"]));
+            Assert.Equal(new object[] { 2, 1 }, Column(Swps.GetMasterKeyData("WithAmou"), "SWPID"));
             Assert.Equal(start, Convert.ToDateTime(Swps.GetMasterRow(1)["NextSWPDate"]));
             Assert.True(Swps.DeleteMaster(1));
             Assert.Single(Swps.GetMasterKeyData("").Rows);

@@ -1,5 +1,7 @@
 using System;
 using System.Data;
+using System.Linq;
+using Bralerio.Shared;
 using Bralerio.Shared.DataAccess;
 using SqlServerStandIn;
 using Xunit;
@@ -29,6 +31,22 @@ namespace BackEnd.Tests
         /// The message of the business exception the action throws.
         /// </summary>
         protected static string Refusal(Action action) => Assert.Throws<Bralerio.AppServices.Exception.Exception>(action).Message;
+
+        /// <summary>
+        /// The column's values, row by row.
+        /// </summary>
+        protected static object[] Column(DataTable table, string column) => table.Rows.Cast<DataRow>().Select(row => row[column]).ToArray();
+
+        /// <summary>
+        /// Lookup parameters with the values, in order.
+        /// </summary>
+        protected static DBParameters Lookup(params object[] values)
+        {
+            DBParameters parameters = new DBParameters();
+            foreach (object value in values)
+                parameters.Add(new DBParameter("P" + parameters.Count(), value));
+            return parameters;
+        }
 
         /// <summary>
         /// A one-row table with the columns and values, as the online callers hand their input.
