@@ -177,11 +177,11 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 					if( (dataType == typeof(System.DateTime)) || (dataType == typeof(System.String)) )
 					{
 						parameterString = parameterString + 
-							" ' " + param.Value.ToString().Replace("'", "''") + " ' ";
+							"'" + (dataType == typeof(System.DateTime) ? ((DateTime)param.Value).ToString("s") : param.Value.ToString()).Replace("'", "''") + "'";
 					}
 					else if( IsNumericType(dataType) || (dataType == typeof(System.DBNull)) )
 					{
-						parameterString += param.Value.ToString();
+						parameterString += (dataType == typeof(System.DBNull) ? "NULL" : param.Value.ToString());
 					}
 					else
 					{

@@ -38,6 +38,8 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             int membId = 0;
             string shortName = "";//custShortName
             DataTable dtDataRow = null;
+            IDbConnection connection = null;
+            IDbTransaction transaction = null;
 
             try
             {
@@ -98,15 +100,19 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                     #endregion
 
                     // A group ID of 0 means no group came back. Then no member is saved, and both
-                    // IDs are returned as 0.
-                    groupId = GetGroup(dt, GroupCode, SplitName);
+                    // IDs are returned as 0. The group and its member commit together.
+                    connection = dataLibrary.GetConnection();
+                    transaction = connection.BeginTransaction(System.Data.IsolationLevel.ReadUncommitted);
+                    groupId = GetGroup(dt, GroupCode, SplitName, transaction);
                     if (groupId != 0)
                     {
                         // membId is still 0 here, so the uniqueness check covers every member of
                         // the new group.
                         shortName = GetGroupMemberShortNameUnique(groupId, membId, SplitName[3].ToString());
-                        membId = SaveMember(shortName, groupId, dt, SplitName, membId);
+                        membId = SaveMember(shortName, groupId, dt, SplitName, membId, transaction);
                     }
+                    transaction.Commit();
+                    transaction = null;
 
                     dtDataRow = new DataTable();
                     dtDataRow.Columns.Add("GroupID");
@@ -126,33 +132,29 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             catch
             {
+                if (transaction != null)
+                    transaction.Rollback();
                 throw;
 
             }
             finally
             {
-
+                if (connection != null)
+                    connection.Close();
             }
             return _dr;
         }
 
         /// <summary>
-        /// Adds the customer as group head with member index 1 in its own transaction, and returns
-        /// the member ID that the procedure writes back.
+        /// Adds the customer as group head with member index 1 in the caller's transaction, and
+        /// returns the member ID that the procedure writes back.
         /// </summary>
-        internal int SaveMember(string ShortName, int groupID, DataTable dt, string[] splitName, int membId)
+        internal int SaveMember(string ShortName, int groupID, DataTable dt, string[] splitName, int membId, IDbTransaction transaction)
         {
             string storedProc = "";
-            IDbTransaction transaction = null;
-            IDbConnection connection = null;
             IDbDataParameter[] parameter = null;
             try
             {
-                connection = dataLibrary.GetConnection();
-                // Each call opens its own transaction, so the group insert and the member insert
-                // commit separately. A failure here leaves the group already committed.
-                transaction = connection.BeginTransaction(System.Data.IsolationLevel.ReadUncommitted);
-
                 #region StoredProc - Parameters - item
 
                 storedProc = DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spGroupMemberApi";
@@ -222,20 +224,14 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 // execution.
                 membId = Convert.ToInt32(parameter[9].Value);
 
-                transaction.Commit();
                 return membId;
             }
             catch
             {
-                // If BeginTransaction itself failed, transaction is null and this Rollback throws
-                // a NullReferenceException, which hides the first error.
-                transaction.Rollback();
                 throw;
             }
             finally
             {
-                transaction = null;
-                connection = null;
                 parameter = null;
             }
         }
@@ -244,19 +240,15 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         /// Calls SpInsertUcRegiData to create the customer's group and returns the new group ID. It
         /// returns 0 when the procedure writes back nothing usable.
         /// </summary>
-        internal int GetGroup(DataTable dt, string groupCode, string[] splitName)
+        internal int GetGroup(DataTable dt, string groupCode, string[] splitName, IDbTransaction transaction)
         {
             string storedProc = "";
-            IDbTransaction transaction = null;
-            IDbConnection connection = null;
             IDbDataParameter[] parameter = null;
             int latestgroupId = 0;
 
             try
             {
                 parameter = new IDbDataParameter[10];
-                connection = dataLibrary.GetConnection();
-                transaction = connection.BeginTransaction(System.Data.IsolationLevel.ReadUncommitted);
                 storedProc = DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".SpInsertUcRegiData";
 
 
@@ -297,19 +289,14 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 // discarded.
                 dataLibrary.ExecuteDataset(transaction, CommandType.StoredProcedure, storedProc, parameter);
                 latestgroupId = Convert.ToInt32(parameter[7].Value);
-
-                transaction.Commit();
             }
             catch
             {
-                transaction.Rollback();
                 throw;
             }
             finally
             {
-                transaction = null;
                 parameter = null;
-                connection = null;
             }
             return latestgroupId;
         }

@@ -153,16 +153,16 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 					#endregion
 					dataLibrary.ExecuteNonQuery(CommandType.StoredProcedure, procedureName, parameterList);
 					message		= Convert.ToString(parameterList[9].Value);
-					#region 07/07/2014 - Save Mapping 
-					// This uses the id returned in @distributorID, not the input value, so a newly
-					// inserted distributor is mapped under the id it was just given.
-					SaveEmpanelledAMC( Convert.ToString(distributorRow["AMCIDs"]), Convert.ToInt32(parameterList[5].Value));
-					#endregion
 					if (message != "") 
 						errors.Add(message);
 
 					if (errors.Filter(AppErrorTypes.FormException).Count > 0) 
 						throw new AppException.Exception(errors);
+					#region 07/07/2014 - Save Mapping 
+					// This uses the id returned in @distributorID, not the input value, so a newly
+					// inserted distributor is mapped under the id it was just given.
+					SaveEmpanelledAMC( Convert.ToString(distributorRow["AMCIDs"]), Convert.ToInt32(parameterList[5].Value));
+					#endregion
 
 				returnValue= true;
 			}
@@ -264,6 +264,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 parameterList = null;
                 primaryData = null;
                 if (lotsaTran != null) lotsaTran.Dispose();
+                if (connection != null) connection.Close();
             }
             return returnValue;
         }

@@ -350,6 +350,10 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 						}
 					}
 				transaction		= null;
+				if(connection!=null)
+				{
+					connection.Close();
+				}
 			}
 			return result;
 		}
@@ -367,9 +371,9 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 					Type type	= dbParam.Value.GetType();
 
 					if(type==typeof(DateTime) || type==typeof(string))
-						sqlParam	= sqlParam + " ' " + dbParam.Value.ToString().Replace("'", "''") + " ' " ;
+						sqlParam	= sqlParam + "'" + (type==typeof(DateTime) ? ((DateTime)dbParam.Value).ToString("s") : dbParam.Value.ToString()).Replace("'", "''") + "'" ;
 					else
-						sqlParam	+= dbParam.Value.ToString();
+						sqlParam	+= (type==typeof(DBNull) ? "NULL" : dbParam.Value.ToString());
 
 					sqlParam		+= ",";
 				}

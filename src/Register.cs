@@ -60,7 +60,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
                 // The flag is read only after execution, when the procedure has set it; a null
                 // value converts to 0 and so to false.
-                Described =Convert.ToInt32(arParms[4].Value);
+                Described = (arParms[4].Value == DBNull.Value ? 0 : Convert.ToInt32(arParms[4].Value));
                 Iresult = Convert.ToBoolean(Described);
 
             }
@@ -82,7 +82,8 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                // Nothing to do here
+                if (con != null)
+                    con.Close();
             }
 
 

@@ -233,6 +233,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             ErrorCollection userMessage = null;
             Bralerio.Shared.VMGold.MF.SaveTransactionStatus oStatus = Bralerio.Shared.VMGold.MF.SaveTransactionStatus.Pending;
             int sipUploadFileFogID = 0;
+            object sipIDBeforeSave = sipRow["SIPID"];
             try
             {
                 stringBuilder = new StringBuilder();
@@ -242,11 +243,11 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 connection = dataLibrary.GetConnection();
                 trans = connection.BeginTransaction();
 
-                // If either column fails to convert, the rest is skipped silently. A bad SIPID
-                // leaves sipID at 0, and UploadFileLogID then stays 0 even when it is valid.
+                // A null SIPID is a new plan and reads as 0. A null UploadFileLogID fails to
+                // convert and leaves it at 0.
                 try
                 {
-                    sipID = Convert.ToInt32(sipRow["SIPID"].ToString());
+                    sipID = (sipRow["SIPID"] == DBNull.Value ? 0 : Convert.ToInt32(sipRow["SIPID"]));
                     sipUploadFileFogID = Convert.ToInt32(sipRow["UploadFileLogID"]);
                 }
                 catch { }
@@ -329,11 +330,13 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
                         // Each extra due day restarts from the plan start date and writes its own
                         // run of total_SIP dates. The rows are therefore grouped by due day, not
-                        // interleaved by date.
-                        for (int ctr = 1; ctr < totalday; ctr++)
+                        // interleaved by date. Empty extra days are skipped.
+                        for (int ctr = 1; ctr < 6; ctr++)
                         {
                             sipNextDueDate = Convert.ToDateTime(sipRow["StarDate"].ToString());
-                            dueDay = Convert.ToInt32(sipRow["SIPDay" + (ctr + 1)]);
+                            dueDay = Convert.ToInt32(Bralerio.Shared.DBLibrary.IsNull(sipRow["SIPDay" + (ctr + 1)], typeof(int), 0));
+                            if (dueDay <= 0)
+                            { continue; }
                             if (sipNextDueDate != Convert.ToDateTime(sipRow["SIPTranDate"].ToString()))
                             {
                                 if (dueDay != sipNextDueDate.Day)
@@ -372,6 +375,10 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 }
                 catch
                 {
+                    // Falls back to one run of NoOfInst dates from the transaction date, in place
+                    // of the rows written before the failure.
+                    DeleteSIPDetailData(trans, sipID);
+                    sipNextDueDate = sipStartDate;
                     for (cnt = 0; cnt < dayCount; cnt++)
                     {
                         SaveSIPDetailData(sipID, sipNextDueDate, trans);
@@ -487,11 +494,17 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                     trans.Rollback();
                     trans.Dispose();
                     trans = null;
+                    // A save that did not commit leaves the row with the ID it came with.
+                    sipRow["SIPID"] = sipIDBeforeSave;
                 }
                 if (trans != null)
                 {
                     trans.Dispose();
                     trans = null;
+                }
+                if (connection != null)
+                {
+                    connection.Close();
                 }
                 parameters = null;
             }
@@ -509,7 +522,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             try
             {
                 dataLibrary.ExecuteNonQuery(trans, CommandType.Text, "EXECUTE " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spAutoTransactionPendingLogDelete "
-                     + noUsed + ", " + sipID + ", " + (int)MFScheduleJobs.oSIP + ", '" + ceaseDate.ToString("dd/MMM/yyyy") + "'");
+                     + noUsed + ", " + sipID + ", " + (int)MFScheduleJobs.oSIP + ", '" + ceaseDate.ToString("dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "'");
             }
             catch (SqlException) { throw; }
             catch (OleDbException) { throw; }
@@ -897,8 +910,8 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
         /// <summary>
         /// Passes each parameter value as a positional argument to the lookup procedure, in
-        /// collection order. Strings and dates are quoted, with a space inside each quote, and
-        /// single quotes are doubled. Other types are inserted with ToString().
+        /// collection order. Strings and dates are quoted, a date in ISO form, and single quotes
+        /// are doubled. DBNull goes in as NULL and other types with ToString().
         /// </summary>
         internal DataSet GetLookUpViewData(DBParameters parameters)
         {
@@ -913,11 +926,11 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                     type = parameter.Value.GetType();
                     if (type == typeof(DateTime) || type == typeof(String))
                     {
-                        folioIDs = folioIDs + " ' " + parameter.Value.ToString().Replace("'", "''") + " ' ";
+                        folioIDs = folioIDs + "'" + (type == typeof(DateTime) ? ((DateTime)parameter.Value).ToString("s") : parameter.Value.ToString()).Replace("'", "''") + "'";
                     }
                     else
                     {
-                        folioIDs += parameter.Value.ToString();
+                        folioIDs += (type == typeof(DBNull) ? "NULL" : parameter.Value.ToString());
                     }
 
                     folioIDs += ",";

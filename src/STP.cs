@@ -214,6 +214,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             IDbConnection conn = null;
             bool saveStatus = false;
             int stpID = 0;
+            object stpIDBeforeSave = stpRow["STPID"];
             string sqlStrSave = "";
             string errorString = "";
             SaveTransactionStatus saveTransactionStatus;
@@ -345,6 +346,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 // IsPartiallySave is set only after the commit, so it goes on the in-memory row
                 // and not into the saved record.
                 trans.Commit();
+                saveStatus = true;
                 if (saveTransactionStatus == SaveTransactionStatus.PartiallySaved)
                 {
                     stpRow["IsPartiallySave"] = true;
@@ -384,10 +386,19 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                // Dispose runs after a commit or a rollback; it does not close the connection.
+                // Dispose runs after a commit or a rollback; the connection is closed after it.
                 if (trans != null)
                 {
                     trans.Dispose();
+                }
+                if (conn != null)
+                {
+                    conn.Close();
+                }
+                // A save that did not commit leaves the row with the ID it came with.
+                if (!saveStatus)
+                {
+                    stpRow["STPID"] = stpIDBeforeSave;
                 }
                 dbParams = null;
                 errCollection = null;
@@ -540,8 +551,8 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 //Gets the error string n stpID
                 errorString = Convert.ToString(dbParams[ERROR_MESSAGE].Value);
 
-                // After this, a retry on the same row runs as Modify, since STPID is no longer
-                // null.
+                // The later steps read the new id from the row; SaveMaster puts the old one back
+                // when the save does not commit.
                 stpRow["STPID"] = stpID = Convert.ToInt32(dbParams[STP_ID].Value);
 
                 result[0] = errorString;
@@ -724,15 +735,14 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                     Type paramType = dbpMember.Value.GetType();
                     if (paramType == typeof(DateTime) || paramType == typeof(String))
                     {
-                        // Dates and strings are quoted with a space inside each quote, so the
-                        // procedure receives them with a leading and trailing space.
-                        strParam = strParam + " ' " + (dbpMember.Value).ToString().Replace("'", "''") + " ' ";
+                        // Dates and strings are quoted, a date in ISO form.
+                        strParam = strParam + "'" + (paramType == typeof(DateTime) ? ((DateTime)dbpMember.Value).ToString("s") : (dbpMember.Value).ToString()).Replace("'", "''") + "'";
                     }
-                    else if (IsNumericOrBooleanType(paramType))
+                    else if (IsNumericOrBooleanType(paramType) || paramType == typeof(DBNull))
                     {
                         // Numbers and booleans go in unquoted; a boolean is written as True or
-                        // False.
-                        strParam = strParam + ((dbpMember.Value)).ToString();
+                        // False, and DBNull as NULL.
+                        strParam = strParam + (paramType == typeof(DBNull) ? "NULL" : ((dbpMember.Value)).ToString());
                     }
                     else
                     {

@@ -303,6 +303,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             IDbConnection conne = null;
             bool status = false;
             int swpId = 0;
+            object swpIDBeforeSave = swpRow["SWPID"];
             string message = "";
             string warningMessage = "";
 
@@ -440,6 +441,15 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 if (trans != null)
                 {
                     trans.Dispose();
+                }
+                if (conne != null)
+                {
+                    conne.Close();
+                }
+                // A save that did not commit leaves the row with the ID it came with.
+                if (!status)
+                {
+                    swpRow["SWPID"] = swpIDBeforeSave;
                 }
                 errorList = null;
                 dBParameters = null;
@@ -614,18 +624,18 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             {
 
                 // Builds a positional argument list in enumeration order. DateTime and string
-                // values are quoted with a space padded inside the quotes, e.g. ' 2011-04-01 ',
-                // and other values go in raw. A null Value throws on GetType.
+                // values are quoted, a date in ISO form, e.g. '2011-04-01T00:00:00', DBNull goes
+                // in as NULL and other values go in raw. A null Value throws on GetType.
                 foreach (Bralerio.Shared.DBParameter dbParameter in parameters)
                 {
                     Type dataType = dbParameter.Value.GetType();
                     if (dataType == typeof(DateTime) || dataType == typeof(string))
                     {
-                        argument = argument + " ' " + EscapeQuotes(dbParameter.Value.ToString()) + " ' ";
+                        argument = argument + "'" + EscapeQuotes(dataType == typeof(DateTime) ? ((DateTime)dbParameter.Value).ToString("s") : dbParameter.Value.ToString()) + "'";
                     }
                     else
                     {
-                        argument += dbParameter.Value.ToString();
+                        argument += (dataType == typeof(DBNull) ? "NULL" : dbParameter.Value.ToString());
                     }
                     argument += ",";
                 }

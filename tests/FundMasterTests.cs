@@ -33,7 +33,7 @@ namespace BackEnd.Tests
             Assert.True(rules.DeleteMaster(1));
             Assert.Equal(new object[] { 2 }, Column(rules.GetMasterKeyData(""), "BrokCommID"));
 
-            DataSet lookup = rules.GetLookUpViewData(Lookup(5));
+            DataSet lookup = rules.GetLookUpViewData(Lookup(5, DBNull.Value));
             Assert.Equal("Fund", lookup.Tables[0].TableName);
             Assert.Equal(new object[] { "Alpha Equity", "Alpha Debt" }, Column(lookup.Tables[0], "FundName"));
         }
@@ -84,12 +84,14 @@ namespace BackEnd.Tests
             IDEMasterDAL distributors = new DistributorMaster(Lib);
             distributors.SaveMaster(Distributor(distributors, "D1", "3"));
 
-            Assert.Equal("Distributor Code already exists.", Refusal(() => distributors.SaveMaster(Distributor(distributors, "D1", ""))));
+            Assert.Equal("Distributor Code already exists.", Refusal(() => distributors.SaveMaster(Distributor(distributors, "D1", "9"))));
             Assert.Single(distributors.GetMasterKeyData("").Rows);
+            Assert.Equal("3", Convert.ToString(Assert.Single(server.Rows("EmpanelledAMC"))["AMCID"]));
 
             server.Add("Transaction", "TranID", 1, "DistID", 1);
             Assert.Equal("Distributor has transactions. It cannot be deleted.", Refusal(() => distributors.DeleteMaster(1)));
             Assert.Equal("D1", distributors.GetMasterRow(1)["DistCode"]);
+            Assert.Equal(0, server.OpenConnections);
         }
 
         private static DataRow Dividend(IDEMasterDAL dividends, int fundID, DateTime recoDate) =>
@@ -128,8 +130,9 @@ namespace BackEnd.Tests
             Assert.Equal(60m, alerts.GetMasterRow(1)["BookProfAt"]);
             Assert.True(alerts.DeleteMaster(1));
             Assert.Equal(new object[] { 2 }, Column(alerts.GetMasterKeyData(""), "FoliAlerID"));
+            Assert.Equal(0, server.OpenConnections);
 
-            DataSet lookup = alerts.GetLookUpViewData(Lookup(5, "E"));
+            DataSet lookup = alerts.GetLookUpViewData(Lookup(5, "E", DBNull.Value));
             Assert.Equal(new object[] { "F-10" }, Column(lookup.Tables["FolioData"], "FoliNo"));
             Assert.Equal(new object[] { 1, 2 }, Column(lookup.Tables["FundData"], "FundID"));
         }

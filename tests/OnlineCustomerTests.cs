@@ -27,6 +27,20 @@ namespace BackEnd.Tests
             Assert.Equal(Convert.ToInt32(registered["GroupID"]), Convert.ToInt32(member["GroupID"]));
             Assert.Equal(new object[] { "Ravi", "Kumar", "Ravi Kumar", true }, new[] { member["FirstName"], member["LastName"], member["ShortName"], member["IsGrouHead"] });
             Assert.Equal("Ravi Kumar", server.Rows("CustGroup").Single()["GroupName"]);
+            Assert.Equal(0, server.OpenConnections);
+        }
+
+        [Fact]
+        public void ARegistrationWhoseMemberCannotBeSavedLeavesNoGroup()
+        {
+            DataTable customer = Input("Name", "Ravi Kumar", "MobNo", "9000000001", "Email", "ravi@example.com", "Password", "secret", "Pincode", "400001",
+                "City", "Mumbai", "StateId", 27, "Pan", "ABCDE1234F", "SourceId", 2, "Salutation", "Mr");
+
+            Assert.Throws<ArgumentException>(() => new CustRegistrationMaster(Lib).GetMasterRow(customer));
+
+            Assert.Empty(server.Rows("CustGroup"));
+            Assert.Empty(server.Rows("Registration"));
+            Assert.Equal(0, server.OpenConnections);
         }
 
         [Fact]
@@ -62,6 +76,7 @@ namespace BackEnd.Tests
             Assert.False(signUp.SaveMaster(Set(customer, "MobNo", "9000000002")));
             Assert.False(signUp.SaveMaster(Set(customer, "MobNo", "9000000001", "Email", "new@example.com")));
             Assert.Single(server.Rows("Registration"));
+            Assert.Equal(0, server.OpenConnections);
         }
 
         [Fact]

@@ -64,7 +64,7 @@ namespace BackEnd.Tests
             Assert.Single(Sips.GetMasterKeyData("").Rows);
             Assert.Equal(2, server.Rows("SIPDetail").Length);
 
-            DataSet data = Sips.GetLookUpViewData(Lookup(5, Today));
+            DataSet data = Sips.GetLookUpViewData(Lookup(5, Today, DBNull.Value));
             Assert.Equal("F-10", data.Tables["FolioData"].Rows[0]["FoliNo"]);
             Assert.Equal("Alpha Equity", data.Tables["FundData"].Rows[0]["FundName"]);
         }
@@ -98,6 +98,17 @@ namespace BackEnd.Tests
             Assert.Equal(true, sip["IsPartiallySave"]);
             Assert.Equal(next, Convert.ToDateTime(Sips.GetMasterRow(1)["NextSIPDate"]));
             Assert.Equal(1, server.Rows("Transaction").Single(row => Convert.ToInt32(row["TranID"]) == 100)["PlanID"]);
+        }
+
+        [Fact]
+        public void ASipLoadedFromAnUploadFileTakesNoTransactionsOfItsFolio()
+        {
+            DateTime start = ThisMonth.AddMonths(2).AddDays(9);
+            server.Add("Transaction", "TranID", 100, "FoliID", 10, "FundID", 1, "TranDate", start.AddDays(1), "TranType", "Purchase", "Amount", 1000m);
+
+            Assert.True(Sips.SaveMaster(Set(Sip(start, 'M', 3, 10), "UploadFileLogID", 5)));
+
+            Assert.Equal(DBNull.Value, server.Rows("Transaction").Single()["PlanID"]);
         }
 
         [Fact]
@@ -140,8 +151,10 @@ namespace BackEnd.Tests
             DateTime start = ThisMonth.AddMonths(2).AddDays(4);
 
             Sips.SaveMaster(Set(Sip(start, 'M', 5, 5), "SIPDay2", (byte)20));
+            Sips.SaveMaster(Set(Sip(start, 'M', 5, 5), "SIPDay3", (byte)20));
 
-            Assert.Equal(Monthly(start, 2).Concat(Monthly(start.AddDays(15), 2)), Column("SIPDetail", "DueDate"));
+            Assert.Equal(Monthly(start, 2).Concat(Monthly(start.AddDays(15), 2)), Column("SIPDetail", "DueDate", "SIPID", 1));
+            Assert.Equal(Column("SIPDetail", "DueDate", "SIPID", 1), Column("SIPDetail", "DueDate", "SIPID", 2));
         }
 
         [Fact]
@@ -175,6 +188,24 @@ namespace BackEnd.Tests
 
             foreach (string table in new[] { "SIP", "SIPDetail", "STP", "SWP", "Transaction" })
                 Assert.Empty(server.Rows(table));
+            Assert.Equal(0, server.OpenConnections);
+        }
+
+        [Fact]
+        public void APlanSaveThatFailsAfterItsRowIsStoredLeavesTheRowNew()
+        {
+            DateTime start = ThisMonth.AddMonths(-3).AddDays(9);
+            DataRow sip = Set(Sip(start, 'M', 3, 10), "NoOfInst", null);
+            DataRow stp = Set(Plan(Stps, start, 3, 1), "NoOfTran", null);
+            DataRow swp = Set(Plan(Swps, start, 3, 1), "NoOfInst", null);
+
+            Assert.Throws<FormatException>(() => Sips.SaveMaster(sip));
+            Assert.Throws<FormatException>(() => Stps.SaveMaster(stp));
+            Assert.Throws<FormatException>(() => Swps.SaveMaster(swp));
+
+            Assert.Equal(new[] { DBNull.Value, DBNull.Value, DBNull.Value }, new[] { sip["SIPID"], stp["STPID"], swp["SWPID"] });
+            Assert.Empty(server.Rows("SIP"));
+            Assert.Equal(0, server.OpenConnections);
         }
 
         [Fact]
@@ -207,7 +238,7 @@ namespace BackEnd.Tests
             Assert.True(Stps.DeleteMaster(1));
             Assert.Single(Stps.GetMasterKeyData("").Rows);
 
-            DataSet data = Stps.GetLookUpViewData(Lookup(5, true));
+            DataSet data = Stps.GetLookUpViewData(Lookup(5, true, DBNull.Value));
             Assert.Equal(new[] { "FolioData", "FundData", "TransferredFundData", "SweepFundData" }, data.Tables.Cast<DataTable>().Select(table => table.TableName));
             Assert.Equal("Alpha Equity", data.Tables["TransferredFundData"].Rows[0]["FundName"]);
         }
@@ -252,6 +283,7 @@ namespace BackEnd.Tests
             Assert.Equal(start, Convert.ToDateTime(Swps.GetMasterRow(1)["NextSWPDate"]));
             Assert.True(Swps.DeleteMaster(1));
             Assert.Single(Swps.GetMasterKeyData("").Rows);
+            Assert.Equal("FundData", Swps.GetLookUpViewData(Lookup(5, DBNull.Value)).Tables[1].TableName);
         }
 
         [Theory]

@@ -58,8 +58,27 @@ namespace SqlServerStandIn
         public override string DataSource => "stand-in";
         public override string ServerVersion => "stand-in";
         public override ConnectionState State => state;
-        public override void Open() => state = ConnectionState.Open;
-        public override void Close() => state = ConnectionState.Closed;
+        public override void Open()
+        {
+            if (state != ConnectionState.Open)
+                Server.OpenConnections++;
+            state = ConnectionState.Open;
+        }
+
+        public override void Close()
+        {
+            if (state == ConnectionState.Open)
+                Server.OpenConnections--;
+            state = ConnectionState.Closed;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                Close();
+            base.Dispose(disposing);
+        }
+
         public override void ChangeDatabase(string databaseName) { }
         protected override DbCommand CreateDbCommand() => new StandInCommand { Connection = this };
 

@@ -34,6 +34,11 @@ namespace SqlServerStandIn
         public StandInFactory Factory { get; }
 
         /// <summary>
+        /// The connections opened and not closed yet, as a server counts its sessions.
+        /// </summary>
+        public int OpenConnections { get; internal set; }
+
+        /// <summary>
         /// The database's tables.
         /// </summary>
         public DataSet Data { get; internal set; } = new DataSet("App");
@@ -114,7 +119,7 @@ namespace SqlServerStandIn
 
         /// <summary>
         /// Comma separated arguments: 'text' with '' for a quote, NULL, numbers, @name (that
-        /// command parameter's value) and bare words.
+        /// command parameter's value) and bare words. An empty argument is a syntax error.
         /// </summary>
         private static List<object> ParseArgs(string text, List<DbParameter> parameters)
         {
@@ -122,6 +127,8 @@ namespace SqlServerStandIn
             int i = 0;
 
             text = text.Trim();
+            if (text.EndsWith(","))
+                throw new StandInException("Incorrect syntax near ','.");
             while (i < text.Length)
             {
                 while (char.IsWhiteSpace(text[i])) i++;
@@ -141,6 +148,8 @@ namespace SqlServerStandIn
                     int comma = text.IndexOf(',', i);
                     string token = (comma < 0 ? text.Substring(i) : text.Substring(i, comma - i)).Trim();
                     i = comma < 0 ? text.Length : comma + 1;
+                    if (token == "")
+                        throw new StandInException("Incorrect syntax near ','.");
                     if (token.Equals("NULL", StringComparison.OrdinalIgnoreCase))
                         args.Add(DBNull.Value);
                     else if (token.StartsWith("@"))
