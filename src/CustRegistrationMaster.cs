@@ -20,11 +20,11 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         /// </summary>
         public DataRow GetMasterRow(object CustData)
         {
-            CustRegistration mi = null;
+            CustRegistration custRegistration = null;
             try
             {
-                mi = new CustRegistration(dataLibrary);
-                return mi.SaveMaster(CustData);
+                custRegistration = new CustRegistration(dataLibrary);
+                return custRegistration.SaveMaster(CustData);
             }
             catch
             {
@@ -32,7 +32,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                mi = null;
+                custRegistration = null;
             }
         }
 

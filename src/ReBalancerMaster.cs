@@ -19,11 +19,11 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         /// </summary>
         DataRow IDEMasterDAL.GetMasterRow(object primaryKey)
         {
-            ReBalancer mi = null;
+            ReBalancer reBalancer = null;
             try
             {
-                mi = new ReBalancer(dataLibrary);
-                return mi.SaveMaster(primaryKey);
+                reBalancer = new ReBalancer(dataLibrary);
+                return reBalancer.SaveMaster(primaryKey);
             }
             catch
             {
@@ -31,7 +31,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                mi = null;
+                reBalancer = null;
             }
         }
 
@@ -42,8 +42,8 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         {
             try
             {
-                ReBalancer mi = new ReBalancer(dataLibrary);
-                return mi.SaveRiskAppMaster(masterRow);
+                ReBalancer reBalancer = new ReBalancer(dataLibrary);
+                return reBalancer.SaveRiskAppMaster(masterRow);
             }
             catch
             {

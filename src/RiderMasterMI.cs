@@ -54,8 +54,8 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         {
             try
             {
-                MasterValidateMI mvmI = new MasterValidateMI(dataLibrary);
-                return mvmI.CheckUniqueValidation(masterRow, MIDEMaster.RiderMaster);
+                MasterValidateMI masterValidateMI = new MasterValidateMI(dataLibrary);
+                return masterValidateMI.CheckUniqueValidation(masterRow, MIDEMaster.RiderMaster);
             }
             catch
             {

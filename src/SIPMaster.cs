@@ -35,11 +35,11 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         /// </summary>
         public DataSet GetLookUpViewData(Bralerio.Shared.DBParameters parameters)
         {
-            SIP sIP = null;
+            SIP sip = null;
             try
             {
-                sIP = new SIP(this.dataLibrary);
-                return sIP.GetLookUpViewData(parameters);
+                sip = new SIP(this.dataLibrary);
+                return sip.GetLookUpViewData(parameters);
             }
             catch
             {
@@ -47,7 +47,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                sIP = null;
+                sip = null;
             }
         }
         /// <summary>
@@ -88,11 +88,11 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
         public DataRow GetMasterRow(object sipID)
         {
-            SIP sIP = null;
+            SIP sip = null;
             try
             {
-                sIP = new SIP(this.dataLibrary);
-                return sIP.GetMasterRow(sipID);
+                sip = new SIP(this.dataLibrary);
+                return sip.GetMasterRow(sipID);
             }
             catch
             {
@@ -100,17 +100,17 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                sIP = null;
+                sip = null;
             }
         }
 
         public bool DeleteMaster(object sipID)
         {
-            SIP sIP = null;
+            SIP sip = null;
             try
             {
-                sIP = new SIP(this.dataLibrary);
-                return sIP.DeleteMaster(sipID);
+                sip = new SIP(this.dataLibrary);
+                return sip.DeleteMaster(sipID);
             }
             catch
             {
@@ -118,7 +118,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                sIP = null;
+                sip = null;
             }
         }
 
@@ -127,12 +127,12 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         /// </summary>
         public bool SaveMaster(DataRow sipRow)
         {
-            SIP sIP = null;
+            SIP sip = null;
 
             try
             {
-                sIP = new SIP(this.dataLibrary);
-                return sIP.SaveMaster(sipRow);
+                sip = new SIP(this.dataLibrary);
+                return sip.SaveMaster(sipRow);
             }
             catch
             {
@@ -140,17 +140,17 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                sIP = null;
+                sip = null;
             }
         }
 
         public System.Data.DataTable GetMasterKeyData(string sortColumn)
         {
-            SIP sIP = null;
+            SIP sip = null;
             try
             {
-                sIP = new SIP(this.dataLibrary);
-                return sIP.GetMasterKeyData(sortColumn);
+                sip = new SIP(this.dataLibrary);
+                return sip.GetMasterKeyData(sortColumn);
             }
             catch
             {
@@ -158,7 +158,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                sIP = null;
+                sip = null;
             }
         }
         #endregion

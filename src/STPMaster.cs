@@ -32,11 +32,11 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
         public DataSet GetLookUpViewData(Bralerio.Shared.DBParameters parameters)
         {
-            STP sTP = null;
+            STP stp = null;
             try
             {
-                sTP = new STP(this.dataLibrary);
-                return sTP.GetLookUpViewData(parameters);
+                stp = new STP(this.dataLibrary);
+                return stp.GetLookUpViewData(parameters);
             }
             catch
             {
@@ -44,7 +44,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                sTP = null;
+                stp = null;
             }
         }
         /// <summary>
@@ -81,11 +81,11 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
         public DataRow GetMasterRow(object stpID)
         {
-            STP sTP = null;
+            STP stp = null;
             try
             {
-                sTP = new STP(this.dataLibrary);
-                return sTP.GetMasterRow(stpID);
+                stp = new STP(this.dataLibrary);
+                return stp.GetMasterRow(stpID);
             }
             catch
             {
@@ -93,17 +93,17 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                sTP = null;
+                stp = null;
             }
         }
 
         public bool DeleteMaster(object stpID)
         {
-            STP sTP = null;
+            STP stp = null;
             try
             {
-                sTP = new STP(this.dataLibrary);
-                return sTP.DeleteMaster(stpID);
+                stp = new STP(this.dataLibrary);
+                return stp.DeleteMaster(stpID);
             }
             catch
             {
@@ -111,7 +111,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                sTP = null;
+                stp = null;
             }
         }
 
@@ -121,12 +121,12 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         /// </summary>
         public bool SaveMaster(DataRow stpRow)
         {
-            STP sTP = null;
+            STP stp = null;
 
             try
             {
-                sTP = new STP(this.dataLibrary);
-                return sTP.SaveMaster(stpRow);
+                stp = new STP(this.dataLibrary);
+                return stp.SaveMaster(stpRow);
             }
             catch
             {
@@ -134,17 +134,17 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                sTP = null;
+                stp = null;
             }
         }
 
         public System.Data.DataTable GetMasterKeyData(string sortColumn)
         {
-            STP sTP = null;
+            STP stp = null;
             try
             {
-                sTP = new STP(this.dataLibrary);
-                return sTP.GetMasterKeyData(sortColumn);
+                stp = new STP(this.dataLibrary);
+                return stp.GetMasterKeyData(sortColumn);
             }
             catch
             {
@@ -152,7 +152,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                sTP = null;
+                stp = null;
             }
         }
         #endregion

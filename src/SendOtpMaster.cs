@@ -18,11 +18,11 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         /// </summary>
         DataRow IDEMasterDAL.GetMasterRow(object primaryKey)
         {
-            SendOTP mi = null;
+            SendOTP sendOTP = null;
             try
             {
-                mi = new SendOTP(dataLibrary);
-                return mi.SaveMaster(primaryKey);
+                sendOTP = new SendOTP(dataLibrary);
+                return sendOTP.SaveMaster(primaryKey);
             }
             catch
             {
@@ -30,7 +30,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                mi = null;
+                sendOTP = null;
             }
         }
 
