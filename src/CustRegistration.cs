@@ -67,29 +67,29 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                         if (GroupCode.Length == 0)
                         {
 
-                            int len;
+                            int seriesNameIndex;
                             // The name array always has four slots, so Length - 2 is the last name
                             // and Length - 4 is the first name. A single-word name has an empty
                             // last name, so its first name gives the series.
                             if (SplitName[SplitName.Length - 2].ToString().Trim() != "")
                             {
-                                len = SplitName.Length - 2;
+                                seriesNameIndex = SplitName.Length - 2;
                             }
                             else
                             {
-                                len = SplitName.Length - 4;
+                                seriesNameIndex = SplitName.Length - 4;
                             }
 
                             // The series is at most three upper-case letters. For example, "Ravi
                             // Kumar" gives last name "Kumar" and series "KUM", while "Jo" stays
                             // "JO".
-                            if (SplitName[len].Length > 3)
+                            if (SplitName[seriesNameIndex].Length > 3)
                             {
-                                series = SplitName[len].Substring(0, 3).ToUpper();
+                                series = SplitName[seriesNameIndex].Substring(0, 3).ToUpper();
                             }
                             else
                             {
-                                series = SplitName[len].ToUpper();
+                                series = SplitName[seriesNameIndex].ToUpper();
                             }
                             // Dots become 'A', so an initial such as "K." gives "K.A" and no dot
                             // reaches the code series.
@@ -308,10 +308,10 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         internal string GetGroupMemberShortNameUnique(int groupID, int membID, string shortName)
         {
             string storedProc = "";
-            string untCCC = "";
+            string uniqueShortName = "";
             IDbDataParameter[] parameter = null;
             bool isGroupMemberShortNameUnique = false;
-            int num = 0;
+            int suffix = 0;
             Random r = null;
 
             try
@@ -343,15 +343,15 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                     // the same number. The loop still ends only when the procedure reports a
                     // unique name.
                     r = new Random();
-                    num = r.Next(1000, 10000);
+                    suffix = r.Next(1000, 10000);
 
                     // Each retry adds digits to the name already suffixed, so the name grows with
                     // every clash.
-                    untCCC = GetGroupMemberShortNameUnique(groupID, membID, shortName + num.ToString());
+                    uniqueShortName = GetGroupMemberShortNameUnique(groupID, membID, shortName + suffix.ToString());
                 }
                 else
                 {
-                    untCCC = shortName;
+                    uniqueShortName = shortName;
                 }
 
             }
@@ -371,7 +371,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             {
                 parameter = null;
             }
-            return untCCC;
+            return uniqueShortName;
         }
 
         //To check if Cust is exists

@@ -47,7 +47,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 			int				sipID;
 			int				swpID;
 			int				stpID;
-			int				rcID	=	0;
+			int				fundClassID	=	0;
 
 			try
 			{
@@ -87,15 +87,15 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 						}
 						break;
 					case MFCommon.MFDEMasters.FundClassType:
-						rcID = (masterRow["FundClasID"] == DBNull.Value ? 0 : Convert.ToInt32(masterRow["FundClasID"]));
+						fundClassID = (masterRow["FundClasID"] == DBNull.Value ? 0 : Convert.ToInt32(masterRow["FundClasID"]));
 						procedureName.Append("EXECUTE " + DBSettings.AppDBName(this.dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spFundClassCheckUnique ");
 						// The description is spliced into EXECUTE text, so embedded single quotes
 						// are doubled before it is quoted.
 						procedureName.Append(StringLib.ConvertToEscapeQuote(Convert.ToString(masterRow["FundClasDesc"]),"'","'") + ",");
 						procedureName.Append(Convert.ToInt32(masterRow["FundCateID"])+",");
-						// rcID is 0 for a new row, so the procedure can tell an insert from an
+						// fundClassID is 0 for a new row, so the procedure can tell an insert from an
 						// edit of the same class.
-						procedureName.Append(rcID);
+						procedureName.Append(fundClassID);
 						validationCount = Convert.ToInt32(dataLibrary.ExecuteScalar(CommandType.Text,procedureName.ToString()));
 						if (validationCount > 0)
 						{

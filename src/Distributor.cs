@@ -205,7 +205,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             IDbDataParameter[] parameterList = null;
             object[] primaryData = null;
             AppException.ErrorCollection errors = null;
-            IDbTransaction lotsaTran = null;
+            IDbTransaction transaction = null;
             IDbConnection connection = null;
 
             try
@@ -222,15 +222,15 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 parameterList[1].Direction = ParameterDirection.InputOutput;
                 parameterList[1].Value = DBNull.Value;
                 connection=	dataLibrary.GetConnection();
-                lotsaTran		= connection.BeginTransaction();
+                transaction		= connection.BeginTransaction();
 
-                dataLibrary.ExecuteNonQuery(lotsaTran, CommandType.StoredProcedure, procedureName, parameterList);
+                dataLibrary.ExecuteNonQuery(transaction, CommandType.StoredProcedure, procedureName, parameterList);
                 message = Convert.ToString(parameterList[1].Value);
                 if (message != "") errors.Add(message);
                 if (errors.Filter(AppErrorTypes.FormException).Count > 0) throw
                         new AppException.Exception(errors);
 
-                lotsaTran.Commit();
+                transaction.Commit();
                 returnValue = true;
             }
             catch (AppException.Exception)
@@ -259,11 +259,11 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 // Dispose.
                 if (rollback)
                 {
-                    if (lotsaTran != null) lotsaTran.Rollback();
+                    if (transaction != null) transaction.Rollback();
                 }
                 parameterList = null;
                 primaryData = null;
-                if (lotsaTran != null) lotsaTran.Dispose();
+                if (transaction != null) transaction.Dispose();
                 if (connection != null) connection.Close();
             }
             return returnValue;

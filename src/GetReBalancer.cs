@@ -74,12 +74,12 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         {
             DataTable tranData = CustData as DataTable;
             DataRow result = null;
-            DataTable DataTable = null;
+            DataTable resultTable = null;
             try
             {
-                DataTable= GetReBalancerData(tranData);
-                if (DataTable.Rows.Count > 0)
-                    result = DataTable.Rows[0];
+                resultTable= GetReBalancerData(tranData);
+                if (resultTable.Rows.Count > 0)
+                    result = resultTable.Rows[0];
             }
             catch
             {

@@ -19,12 +19,12 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         /// Registers a customer and returns the procedure's output flag; the row must contain Name,
         /// MobNo, Email, Password and output columns.
         /// </summary>
-        internal bool SaveMaster(DataRow Register)
+        internal bool SaveMaster(DataRow registerData)
         {
-            bool Iresult = false;
+            bool result = false;
             string strSQL = "";
             IDbConnection con = null;
-            int Described;
+            int outputFlag;
 
             try
             {
@@ -42,14 +42,14 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 arParms[4] = new SqlParameter("@output", SqlDbType.Bit);
 
 
-                arParms[0].Value = Register["Name"];
-                arParms[1].Value = Register["MobNo"];
-                arParms[2].Value = Register["Email"];
-                arParms[3].Value = Register["Password"];
+                arParms[0].Value = registerData["Name"];
+                arParms[1].Value = registerData["MobNo"];
+                arParms[2].Value = registerData["Email"];
+                arParms[3].Value = registerData["Password"];
          
                 // The output parameter is InputOutput, so the row must supply a starting value as
                 // well as receiving the result.
-                arParms[4].Value = Register["output"];
+                arParms[4].Value = registerData["output"];
                 arParms[4].Direction = ParameterDirection.InputOutput;
 
 
@@ -60,8 +60,8 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
                 // The flag is read only after execution, when the procedure has set it; a null
                 // value converts to 0 and so to false.
-                Described = (arParms[4].Value == DBNull.Value ? 0 : Convert.ToInt32(arParms[4].Value));
-                Iresult = Convert.ToBoolean(Described);
+                outputFlag = (arParms[4].Value == DBNull.Value ? 0 : Convert.ToInt32(arParms[4].Value));
+                result = Convert.ToBoolean(outputFlag);
 
             }
 
@@ -87,7 +87,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
 
 
-            return Iresult;
+            return result;
 
         }
 

@@ -225,14 +225,14 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             IDbConnection connection = null;
             StringBuilder stringBuilder = null;
             Int32 sipID = 0, dayCount = 0, cnt = 0, dueDay = 0;
-            Boolean retValue = false, roleBack = false;
+            Boolean retValue = false, rollback = false;
             DateTime sipStartDate, sipNextDueDate;
             object[] paramValArr = null;
             object[] outParamValArr = null;
             IDbDataParameter[] parameters = null;
             ErrorCollection userMessage = null;
             Bralerio.Shared.VMGold.MF.SaveTransactionStatus oStatus = Bralerio.Shared.VMGold.MF.SaveTransactionStatus.Pending;
-            int sipUploadFileFogID = 0;
+            int sipUploadFileLogID = 0;
             object sipIDBeforeSave = sipRow["SIPID"];
             try
             {
@@ -248,7 +248,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 try
                 {
                     sipID = (sipRow["SIPID"] == DBNull.Value ? 0 : Convert.ToInt32(sipRow["SIPID"]));
-                    sipUploadFileFogID = Convert.ToInt32(sipRow["UploadFileLogID"]);
+                    sipUploadFileLogID = Convert.ToInt32(sipRow["UploadFileLogID"]);
                 }
                 catch { }
 
@@ -416,7 +416,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
                     // Mapped data is updated only for plans not loaded from an upload file, that
                     // is when UploadFileLogID is 0 or unreadable.
-                    if (sipUploadFileFogID == 0)
+                    if (sipUploadFileLogID == 0)
                     {
                         SaveMappedSIPData(trans, sipID);
                     }
@@ -447,7 +447,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                     // A null next date is stored as 1 Jan 1900.
                     commonMethods.UpdateSIPNextDate(trans, Convert.ToDateTime(Bralerio.Shared.DBLibrary.IsNull(sipRow["NextSIPDate"], typeof(DateTime), new DateTime(1900, 1, 1))), sipID);
 
-                    if (sipUploadFileFogID == 0)
+                    if (sipUploadFileLogID == 0)
                     {
                         SaveMappedSIPData(trans, sipID);
                     }
@@ -467,29 +467,29 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             catch (Bralerio.AppServices.Exception.Exception)
             {
-                roleBack = true;
+                rollback = true;
                 throw;
             }
             catch (SqlException)
             {
-                roleBack = true;
+                rollback = true;
                 throw;
             }
             catch (OleDbException)
             {
-                roleBack = true;
+                rollback = true;
                 throw;
             }
             catch
             {
-                roleBack = true;
+                rollback = true;
                 throw;
             }
             finally
             {
                 // Rollback runs only after a caught exception. In both cases the transaction is
                 // disposed exactly once.
-                if ((trans != null) && (roleBack))
+                if ((trans != null) && (rollback))
                 {
                     trans.Rollback();
                     trans.Dispose();
@@ -916,7 +916,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         internal DataSet GetLookUpViewData(DBParameters parameters)
         {
             DataSet dataSet = null;
-            String folioIDs = "";
+            String arguments = "";
             Type type = null;
             try
             {
@@ -926,21 +926,21 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                     type = parameter.Value.GetType();
                     if (type == typeof(DateTime) || type == typeof(String))
                     {
-                        folioIDs = folioIDs + "'" + (type == typeof(DateTime) ? ((DateTime)parameter.Value).ToString("s") : parameter.Value.ToString()).Replace("'", "''") + "'";
+                        arguments = arguments + "'" + (type == typeof(DateTime) ? ((DateTime)parameter.Value).ToString("s") : parameter.Value.ToString()).Replace("'", "''") + "'";
                     }
                     else
                     {
-                        folioIDs += (type == typeof(DBNull) ? "NULL" : parameter.Value.ToString());
+                        arguments += (type == typeof(DBNull) ? "NULL" : parameter.Value.ToString());
                     }
 
-                    folioIDs += ",";
+                    arguments += ",";
                 }
 
                 // Drops the trailing comma. With no parameters the string is empty and Substring
                 // throws.
-                folioIDs = folioIDs.Substring(0, folioIDs.Length - 1);
+                arguments = arguments.Substring(0, arguments.Length - 1);
 
-                dataSet = dataLibrary.ExecuteDataset(CommandType.Text, "EXECUTE " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spTransactionGetLookUp " + folioIDs);
+                dataSet = dataLibrary.ExecuteDataset(CommandType.Text, "EXECUTE " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spTransactionGetLookUp " + arguments);
 
                 // The procedure must return at least two result sets, folio data first and fund
                 // data second.

@@ -488,10 +488,10 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             int swpID = 0;
             string message = "";
             string strSPName = "";
-            IDbDataParameter[] paramaters = null;
+            IDbDataParameter[] parameters = null;
             try
             {
-                paramaters = new IDbDataParameter[OUTWARD_SALE_CHAN_ID];
+                parameters = new IDbDataParameter[OUTWARD_SALE_CHAN_ID];
 
                 if (swpRow["SWPID"] == DBNull.Value)
                 {
@@ -506,66 +506,66 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                             DBSettings.DBObjectOwner + ".spSWPSave ";
 
                 #region SettingSWPParameter
-                paramaters[0] = new SqlParameter("@fundID", SqlDbType.Int);
-                paramaters[0].Value = swpRow["FundID"];
+                parameters[0] = new SqlParameter("@fundID", SqlDbType.Int);
+                parameters[0].Value = swpRow["FundID"];
 
-                paramaters[1] = new SqlParameter("@foliID", SqlDbType.Int);
-                paramaters[1].Value = swpRow["FoliID"];
+                parameters[1] = new SqlParameter("@foliID", SqlDbType.Int);
+                parameters[1].Value = swpRow["FoliID"];
 
-                paramaters[2] = new SqlParameter("@starDate", SqlDbType.SmallDateTime);
-                paramaters[2].Value = swpRow["StarDate"];
+                parameters[2] = new SqlParameter("@starDate", SqlDbType.SmallDateTime);
+                parameters[2].Value = swpRow["StarDate"];
 
-                paramaters[3] = new SqlParameter("@endDate", SqlDbType.SmallDateTime);
-                paramaters[3].Value = swpRow["EndDate"];
+                parameters[3] = new SqlParameter("@endDate", SqlDbType.SmallDateTime);
+                parameters[3].Value = swpRow["EndDate"];
 
-                paramaters[4] = new SqlParameter("@withType", SqlDbType.TinyInt);
-                paramaters[4].Value = swpRow["WithType"];
+                parameters[4] = new SqlParameter("@withType", SqlDbType.TinyInt);
+                parameters[4].Value = swpRow["WithType"];
 
-                paramaters[5] = new SqlParameter("@exitLoad", SqlDbType.Decimal, 9);
-                paramaters[5].Value = swpRow["ExitLoad"];
+                parameters[5] = new SqlParameter("@exitLoad", SqlDbType.Decimal, 9);
+                parameters[5].Value = swpRow["ExitLoad"];
 
-                paramaters[6] = new SqlParameter("@frequency", SqlDbType.Char, 1);
-                paramaters[6].Value = swpRow["Frequency"];
+                parameters[6] = new SqlParameter("@frequency", SqlDbType.Char, 1);
+                parameters[6].Value = swpRow["Frequency"];
 
-                paramaters[7] = new SqlParameter("@noOfInst", SqlDbType.SmallInt);
-                paramaters[7].Value = swpRow["NoOfInst"];
+                parameters[7] = new SqlParameter("@noOfInst", SqlDbType.SmallInt);
+                parameters[7].Value = swpRow["NoOfInst"];
 
-                paramaters[8] = new SqlParameter("@withBasi", SqlDbType.TinyInt);
-                paramaters[8].Value = swpRow["WithBasi"];
+                parameters[8] = new SqlParameter("@withBasi", SqlDbType.TinyInt);
+                parameters[8].Value = swpRow["WithBasi"];
 
-                paramaters[9] = new SqlParameter("@withAmou", SqlDbType.Decimal, 9);
-                paramaters[9].Value = swpRow["WithAmou"];
+                parameters[9] = new SqlParameter("@withAmou", SqlDbType.Decimal, 9);
+                parameters[9].Value = swpRow["WithAmou"];
 
-                paramaters[10] = new SqlParameter("@withUnit", SqlDbType.Decimal, 9);
-                paramaters[10].Value = swpRow["WithUnit"];
+                parameters[10] = new SqlParameter("@withUnit", SqlDbType.Decimal, 9);
+                parameters[10].Value = swpRow["WithUnit"];
 
-                paramaters[11] = new SqlParameter("@nextSWPDate", SqlDbType.SmallDateTime);
-                paramaters[11].Value = swpRow["NextSWPDate"];
+                parameters[11] = new SqlParameter("@nextSWPDate", SqlDbType.SmallDateTime);
+                parameters[11].Value = swpRow["NextSWPDate"];
 
-                paramaters[12] = new SqlParameter("@remarks", SqlDbType.VarChar, 100);
-                paramaters[12].Value = swpRow["Remarks"];
+                parameters[12] = new SqlParameter("@remarks", SqlDbType.VarChar, 100);
+                parameters[12].Value = swpRow["Remarks"];
 
-                paramaters[13] = new SqlParameter("@isAutoCrea", SqlDbType.Bit);
-                paramaters[13].Value = swpRow["IsAutoCrea"];
+                parameters[13] = new SqlParameter("@isAutoCrea", SqlDbType.Bit);
+                parameters[13].Value = swpRow["IsAutoCrea"];
 
-                paramaters[14] = new SqlParameter("@ModiBy", SqlDbType.Int);
-                paramaters[14].Value = swpRow["ModiBy"];
+                parameters[14] = new SqlParameter("@ModiBy", SqlDbType.Int);
+                parameters[14].Value = swpRow["ModiBy"];
 
-                paramaters[15] = new SqlParameter("@errorMessage", SqlDbType.VarChar, 250);
-                paramaters[15].Direction = ParameterDirection.InputOutput;
+                parameters[15] = new SqlParameter("@errorMessage", SqlDbType.VarChar, 250);
+                parameters[15].Direction = ParameterDirection.InputOutput;
 
-                paramaters[16] = new SqlParameter("@swpID", SqlDbType.Int);
-                paramaters[16].Direction = ParameterDirection.InputOutput;
-                paramaters[16].Value = swpID;
+                parameters[16] = new SqlParameter("@swpID", SqlDbType.Int);
+                parameters[16].Direction = ParameterDirection.InputOutput;
+                parameters[16].Value = swpID;
 
                 #endregion
 
-                dataLibrary.ExecuteNonQuery((IDbTransaction)trans, CommandType.StoredProcedure, strSPName, paramaters);
+                dataLibrary.ExecuteNonQuery((IDbTransaction)trans, CommandType.StoredProcedure, strSPName, parameters);
 
-                message = Convert.ToString(paramaters[15].Value);
+                message = Convert.ToString(parameters[15].Value);
                 // The id returned by the procedure replaces the row's value, so a new plan gets
                 // its generated id.
-                swpRow["SWPID"] = swpID = Convert.ToInt32(paramaters[16].Value);
+                swpRow["SWPID"] = swpID = Convert.ToInt32(parameters[16].Value);
 
                 dbParameters = new Shared.DBParameters();
                 dbParameters.Add(new Shared.DBParameter("Message", message));
@@ -586,7 +586,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                paramaters = null;
+                parameters = null;
             }
         }
 

@@ -40,10 +40,10 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 // The argument is a '~'-separated command string: part 0 is the category name,
                 // part 1 the action (PrevDate, SaveCategory or GetCategory) and part 2 the
                 // category id. A plain value with no '~' is taken as the WEF date.
-                string[] WefDate = WEFDate.ToString().Split('~');
-                if (WefDate.Length > 1)
+                string[] commandParts = WEFDate.ToString().Split('~');
+                if (commandParts.Length > 1)
                 {
-                    if (WefDate[1].ToString() == "PrevDate")
+                    if (commandParts[1].ToString() == "PrevDate")
                     {
                         dataTable = this.dataLibrary.GetDataTable(" EXECUTE " + DBSettings.AppDBName(this.dataLibrary.DBInUse) + "." +
                            DBSettings.DBObjectOwner + ".spGetSubBrokCateRulePrevProcDate ");
@@ -51,17 +51,17 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                         // callers get a row, not null.
                         dataRow = dataTable.Rows.Count >= 1 ? dataTable.Rows[0] : dataTable.NewRow();
                     }
-                    else if (WefDate[1].ToString() == "SaveCategory")
+                    else if (commandParts[1].ToString() == "SaveCategory")
                     {
 
                         // SaveCategory needs three parts, so "Name~SaveCategory" without an id
                         // throws IndexOutOfRange. An action text other than the three listed
                         // leaves dataRow null.
-                        dataRow = this.SaveCateMaster(WefDate[0].ToString(), WefDate[2].ToString());
+                        dataRow = this.SaveCateMaster(commandParts[0].ToString(), commandParts[2].ToString());
                     }
-                    else if (WefDate[1].ToString() == "GetCategory")
+                    else if (commandParts[1].ToString() == "GetCategory")
                     {
-                        dataRow = this.GetCateMaster(WefDate[2].ToString());
+                        dataRow = this.GetCateMaster(commandParts[2].ToString());
                     }
                 }
                 else
@@ -132,14 +132,14 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             {
                 string strSPName = "";
                 IDbConnection con = null;
-                IDbDataParameter[] paramaters = new IDbDataParameter[2];
+                IDbDataParameter[] parameters = new IDbDataParameter[2];
                 con = dataLibrary.GetConnection();
                 strSPName = DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spSubBrokCateSaveRow";
-                paramaters[0] = new SqlParameter("@CateName", SqlDbType.VarChar, 15);
-                paramaters[1] = new SqlParameter("@CateID", SqlDbType.Int);
+                parameters[0] = new SqlParameter("@CateName", SqlDbType.VarChar, 15);
+                parameters[1] = new SqlParameter("@CateID", SqlDbType.Int);
 
-                paramaters[0].Value = Category;
-                paramaters[1].Value = CateID;
+                parameters[0].Value = Category;
+                parameters[1].Value = CateID;
 
                 // The parameter array built above goes unused. The call runs spSaveSubBrokCategory
                 // through literal SQL text, with the id passed as a quoted string.
@@ -163,11 +163,11 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             {
                 string strSPName = "";
                 IDbConnection con = null;
-                IDbDataParameter[] paramaters = new IDbDataParameter[1];
+                IDbDataParameter[] parameters = new IDbDataParameter[1];
                 con = dataLibrary.GetConnection();
-                paramaters[0] = new SqlParameter("@CateID", SqlDbType.Int);
+                parameters[0] = new SqlParameter("@CateID", SqlDbType.Int);
 
-                paramaters[0].Value = CateID;
+                parameters[0].Value = CateID;
 
                 dataTable = dataLibrary.GetDataTable(" EXECUTE " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." +
                     DBSettings.DBObjectOwner + ".spSubBrokCateMastGetRow '" + EscapeQuotes(CateID) + "'");
@@ -188,30 +188,30 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             IDbConnection conne = null;
             try
             {
-                IDbDataParameter[] paramaters = new IDbDataParameter[7];
+                IDbDataParameter[] parameters = new IDbDataParameter[7];
                 conne = dataLibrary.GetConnection();
                 strSPName = DBSettings.AppDBName(dataLibrary.DBInUse) + "." +
                             DBSettings.DBObjectOwner + ".spSubBrokCateSaveRow";
-                paramaters[0] = new SqlParameter("@CateID", SqlDbType.Int);
-                paramaters[1] = new SqlParameter("@WEFDate", SqlDbType.DateTime);
-                paramaters[2] = new SqlParameter("@EquiAUM", SqlDbType.VarChar, 24);
-                paramaters[3] = new SqlParameter("@HybrAUM", SqlDbType.VarChar, 24);
-                paramaters[4] = new SqlParameter("@DebtAUM", SqlDbType.VarChar, 24);
-                paramaters[5] = new SqlParameter("@LiquAUM", SqlDbType.VarChar, 24);
-                paramaters[6] = new SqlParameter("@TotaAUM", SqlDbType.VarChar, 24);
+                parameters[0] = new SqlParameter("@CateID", SqlDbType.Int);
+                parameters[1] = new SqlParameter("@WEFDate", SqlDbType.DateTime);
+                parameters[2] = new SqlParameter("@EquiAUM", SqlDbType.VarChar, 24);
+                parameters[3] = new SqlParameter("@HybrAUM", SqlDbType.VarChar, 24);
+                parameters[4] = new SqlParameter("@DebtAUM", SqlDbType.VarChar, 24);
+                parameters[5] = new SqlParameter("@LiquAUM", SqlDbType.VarChar, 24);
+                parameters[6] = new SqlParameter("@TotaAUM", SqlDbType.VarChar, 24);
 
-                paramaters[0].Value = subBrokRow["CateID"];
+                parameters[0].Value = subBrokRow["CateID"];
                 // The date is sent as "yyyy-MMM-dd" text, e.g. 2011-Apr-01, so its parsing depends
                 // on the server's language settings for month names.
-                paramaters[1].Value = Convert.ToDateTime(subBrokRow["WEFDate"]).ToString("yyyy-MMM-dd");
-                paramaters[2].Value = subBrokRow["EquiAUM"];
-                paramaters[3].Value = subBrokRow["HybrAUM"];
-                paramaters[4].Value = subBrokRow["DebtAUM"];
-                paramaters[5].Value = subBrokRow["LiquAUM"];
-                paramaters[6].Value = subBrokRow["TotaAUM"];
+                parameters[1].Value = Convert.ToDateTime(subBrokRow["WEFDate"]).ToString("yyyy-MMM-dd");
+                parameters[2].Value = subBrokRow["EquiAUM"];
+                parameters[3].Value = subBrokRow["HybrAUM"];
+                parameters[4].Value = subBrokRow["DebtAUM"];
+                parameters[5].Value = subBrokRow["LiquAUM"];
+                parameters[6].Value = subBrokRow["TotaAUM"];
                 // Any failure surfaces as an exception, so status is true only once this call
                 // returns.
-                dataLibrary.ExecuteDataset((IDbConnection)conne, CommandType.StoredProcedure, strSPName, paramaters);
+                dataLibrary.ExecuteDataset((IDbConnection)conne, CommandType.StoredProcedure, strSPName, parameters);
                 status = true;
             }
             catch (SqlException)

@@ -330,7 +330,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         /// </returns>
         internal bool DeleteMaster(object fundID)
         {
-            bool daleted = false;
+            bool deleted = false;
 
             try
             {
@@ -342,7 +342,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 // True means only that no exception was raised, not that a row existed to delete.
                 dataLibrary.ExecuteNonQuery(CommandType.Text, spName);
 
-                daleted = true;
+                deleted = true;
             }
             catch (SqlException ex)
             {
@@ -357,7 +357,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 throw;
             }
 
-            return daleted;
+            return deleted;
         }
 
     }

@@ -377,11 +377,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
         }
 
-        /// <summary>
-        /// The parameter holds a statement row even though it is named distributorRow; it is passed
-        /// through unchanged.
-        /// </summary>
-        public bool SaveMaster(System.Data.DataRow distributorRow)
+        public bool SaveMaster(System.Data.DataRow statementRow)
         {
             UpfrontReconcillationStatement statement = null;
 
@@ -389,7 +385,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             {
                 statement = new UpfrontReconcillationStatement(dataLibrary);
 
-                return statement.SaveMaster(distributorRow);
+                return statement.SaveMaster(statementRow);
             }
             catch
             {
