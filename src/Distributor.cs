@@ -37,7 +37,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 			{
 				orderBy = "'" + (orderByColumn.Trim() != "" ? "[" + orderByColumn.Replace("'", "''") + "]" : "") + "'";
 
-				resultKeyTable	= (DataTable) dataLibrary.GetDataTable("EXECUTE " + DBSettings.AppDBName(this.dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spDistributorGetKeyRows "+orderBy);
+				resultKeyTable	= dataLibrary.GetDataTable("EXECUTE " + DBSettings.AppDBName(this.dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spDistributorGetKeyRows "+orderBy);
 
 			}
 			catch (SqlClient.SqlException)
@@ -66,7 +66,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
 			try
 			{
-				resultTable				= (DataTable) dataLibrary.GetDataTable("EXECUTE " + DBSettings.AppDBName(this.dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spDistributorGetRow "+Convert.ToInt32(distributorID));
+				resultTable				= dataLibrary.GetDataTable("EXECUTE " + DBSettings.AppDBName(this.dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spDistributorGetRow "+Convert.ToInt32(distributorID));
 				resultRow				= resultTable.Rows.Count >= 1 ? resultTable.Rows[0] : resultTable.NewRow();
 
 			}

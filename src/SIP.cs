@@ -735,7 +735,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 parameters[30] = new SqlParameter("@RegiTranNumb", SqlDbType.VarChar, 50);
                 // Optional columns are read only when the row's table has them, so callers with
                 // older column sets still work.
-                parameters[30].Value = sipRow.Table.Columns.Contains("RegiTranNumb") ? (object)sipRow["RegiTranNumb"] : DBNull.Value;
+                parameters[30].Value = sipRow.Table.Columns.Contains("RegiTranNumb") ? sipRow["RegiTranNumb"] : DBNull.Value;
                 parameters[31] = new SqlParameter("@EntrMode", SqlDbType.TinyInt);
                 parameters[31].Value = sipRow["EntrMode"];
                 parameters[32] = new SqlParameter("@BrokRateOffe", SqlDbType.Decimal, 9);

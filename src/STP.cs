@@ -323,9 +323,9 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                             {
                                 // The next date is taken against the destination fund (FundIDTo),
                                 // not the source fund.
-                                nextSTPDate = commonMethods.GetSIPNextDate(trans, Convert.ToInt32(stpRow["FundIDTo"]), (DateTime)nextSTPDate, frequency, false, false);
+                                nextSTPDate = commonMethods.GetSIPNextDate(trans, Convert.ToInt32(stpRow["FundIDTo"]), nextSTPDate, frequency, false, false);
                             }
-                            stpRow["NextSTPDate"] = (object)nextSTPDate;
+                            stpRow["NextSTPDate"] = nextSTPDate;
 
                         }
 

@@ -560,7 +560,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
                 #endregion
 
-                dataLibrary.ExecuteNonQuery((IDbTransaction)trans, CommandType.StoredProcedure, strSPName, parameters);
+                dataLibrary.ExecuteNonQuery(trans, CommandType.StoredProcedure, strSPName, parameters);
 
                 message = Convert.ToString(parameters[15].Value);
                 // The id returned by the procedure replaces the row's value, so a new plan gets

@@ -211,7 +211,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 parameters[6].Value = subBrokRow["TotaAUM"];
                 // Any failure surfaces as an exception, so status is true only once this call
                 // returns.
-                dataLibrary.ExecuteDataset((IDbConnection)conne, CommandType.StoredProcedure, strSPName, parameters);
+                dataLibrary.ExecuteDataset(conne, CommandType.StoredProcedure, strSPName, parameters);
                 status = true;
             }
             catch (SqlException)
