@@ -359,7 +359,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                         {
                             // Only daily plans call GetSIPNextDate with both flags set to true.
                             // All other frequencies pass false, false.
-                            if (frequency == 'D')
+                            if (frequency == FREQUENCYTYPE_DAILY)
                             {
                                 SaveSIPDetailData(sipID, sipNextDueDate, trans);
                                 sipNextDueDate = commonMethods.GetSIPNextDate(trans, Convert.ToInt32(sipRow["FundID"]), sipNextDueDate, frequency, true, true, dueDay);
@@ -664,131 +664,131 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                     sipID = Convert.ToInt32(sipRow["SIPID"]);
                 }
                 sqlText = DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spSIPSave ";
-                parameters[0] = new SqlParameter("@fundID", SqlDbType.Int);
-                parameters[0].Value = sipRow["FundID"];
-                parameters[1] = new SqlParameter("@foliID", SqlDbType.Int);
-                parameters[1].Value = sipRow["FoliID"];
-                parameters[2] = new SqlParameter("@starDate", SqlDbType.DateTime);
-                parameters[2].Value = sipRow["StarDate"];
-                parameters[3] = new SqlParameter("@endDate", SqlDbType.DateTime);
-                parameters[3].Value = sipRow["EndDate"];
-                parameters[4] = new SqlParameter("@amount", SqlDbType.Decimal);
-                parameters[4].Value = sipRow["Amount"];
-                parameters[5] = new SqlParameter("@frequency", SqlDbType.Char, 1);
-                parameters[5].Value = sipRow["Frequency"];
-                parameters[6] = new SqlParameter("@noOfInst", SqlDbType.Int);
-                parameters[6].Value = sipRow["NoOfInst"];
-                parameters[7] = new SqlParameter("@entrLoad", SqlDbType.Decimal, 9);
-                parameters[7].Value = sipRow["EntrLoad"];
-                parameters[8] = new SqlParameter("@paymMode", SqlDbType.TinyInt);
-                parameters[8].Value = sipRow["PaymMode"];
-                parameters[9] = new SqlParameter("@bankName", SqlDbType.VarChar, 50);
-                parameters[9].Value = sipRow["BankName"];
-                parameters[10] = new SqlParameter("@bankBran", SqlDbType.VarChar, 30);
-                parameters[10].Value = sipRow["BankBran"];
+                parameters[SIP_SAVE_FUND_ID] = new SqlParameter("@fundID", SqlDbType.Int);
+                parameters[SIP_SAVE_FUND_ID].Value = sipRow["FundID"];
+                parameters[SIP_SAVE_FOLIO_ID] = new SqlParameter("@foliID", SqlDbType.Int);
+                parameters[SIP_SAVE_FOLIO_ID].Value = sipRow["FoliID"];
+                parameters[SIP_SAVE_START_DATE] = new SqlParameter("@starDate", SqlDbType.DateTime);
+                parameters[SIP_SAVE_START_DATE].Value = sipRow["StarDate"];
+                parameters[SIP_SAVE_END_DATE] = new SqlParameter("@endDate", SqlDbType.DateTime);
+                parameters[SIP_SAVE_END_DATE].Value = sipRow["EndDate"];
+                parameters[SIP_SAVE_AMOUNT] = new SqlParameter("@amount", SqlDbType.Decimal);
+                parameters[SIP_SAVE_AMOUNT].Value = sipRow["Amount"];
+                parameters[SIP_SAVE_FREQUENCY] = new SqlParameter("@frequency", SqlDbType.Char, 1);
+                parameters[SIP_SAVE_FREQUENCY].Value = sipRow["Frequency"];
+                parameters[SIP_SAVE_NO_OF_INSTALLMENT] = new SqlParameter("@noOfInst", SqlDbType.Int);
+                parameters[SIP_SAVE_NO_OF_INSTALLMENT].Value = sipRow["NoOfInst"];
+                parameters[SIP_SAVE_ENTRY_LODE] = new SqlParameter("@entrLoad", SqlDbType.Decimal, 9);
+                parameters[SIP_SAVE_ENTRY_LODE].Value = sipRow["EntrLoad"];
+                parameters[SIP_SAVE_PAYMENT_MODE] = new SqlParameter("@paymMode", SqlDbType.TinyInt);
+                parameters[SIP_SAVE_PAYMENT_MODE].Value = sipRow["PaymMode"];
+                parameters[SIP_SAVE_BANK_NAME] = new SqlParameter("@bankName", SqlDbType.VarChar, 50);
+                parameters[SIP_SAVE_BANK_NAME].Value = sipRow["BankName"];
+                parameters[SIP_SAVE_BANK_BRAN] = new SqlParameter("@bankBran", SqlDbType.VarChar, 30);
+                parameters[SIP_SAVE_BANK_BRAN].Value = sipRow["BankBran"];
                 // Slots are filled out of order here. The array index, not the assignment order,
                 // decides where each parameter appears in the array.
-                parameters[13] = new SqlParameter("@bankAccoNumb", SqlDbType.VarChar, 20);
-                parameters[13].Value = sipRow["BankAccoNumb"];
-                parameters[11] = new SqlParameter("@micrNo", SqlDbType.VarChar, 10);
-                parameters[11].Value = sipRow["MICRNumb"];
-                parameters[12] = new SqlParameter("@bankAccoType", SqlDbType.Char, 10);
-                parameters[12].Value = sipRow["BankAccoType"];
-                parameters[14] = new SqlParameter("@brokFrom", SqlDbType.TinyInt);
-                parameters[14].Value = sipRow["BrokFrom"];
-                parameters[15] = new SqlParameter("@brokFromID", SqlDbType.Int);
-                parameters[15].Value = sipRow["BrokFromID"];
-                parameters[16] = new SqlParameter("@saleChanID", SqlDbType.Int);
-                parameters[16].Value = sipRow["SaleChanID"];
-                parameters[17] = new SqlParameter("@branID", SqlDbType.Int);
-                parameters[17].Value = sipRow["BranID"];
-                parameters[18] = new SqlParameter("@nextSIPDate", SqlDbType.DateTime);
+                parameters[SIP_SAVE_BANK_ACCOUNT_NO] = new SqlParameter("@bankAccoNumb", SqlDbType.VarChar, 20);
+                parameters[SIP_SAVE_BANK_ACCOUNT_NO].Value = sipRow["BankAccoNumb"];
+                parameters[SIP_SAVE_MICR_NO] = new SqlParameter("@micrNo", SqlDbType.VarChar, 10);
+                parameters[SIP_SAVE_MICR_NO].Value = sipRow["MICRNumb"];
+                parameters[SIP_SAVE_BANK_ACCOUNT_TYPE] = new SqlParameter("@bankAccoType", SqlDbType.Char, 10);
+                parameters[SIP_SAVE_BANK_ACCOUNT_TYPE].Value = sipRow["BankAccoType"];
+                parameters[SIP_SAVE_BROK_FROM] = new SqlParameter("@brokFrom", SqlDbType.TinyInt);
+                parameters[SIP_SAVE_BROK_FROM].Value = sipRow["BrokFrom"];
+                parameters[SIP_SAVE_BROK_FROM_ID] = new SqlParameter("@brokFromID", SqlDbType.Int);
+                parameters[SIP_SAVE_BROK_FROM_ID].Value = sipRow["BrokFromID"];
+                parameters[SIP_SAVE_SALE_CHAN_ID] = new SqlParameter("@saleChanID", SqlDbType.Int);
+                parameters[SIP_SAVE_SALE_CHAN_ID].Value = sipRow["SaleChanID"];
+                parameters[SIP_SAVE_BRANCH_ID] = new SqlParameter("@branID", SqlDbType.Int);
+                parameters[SIP_SAVE_BRANCH_ID].Value = sipRow["BranID"];
+                parameters[SIP_SAVE_NEXT_SIP_DATE] = new SqlParameter("@nextSIPDate", SqlDbType.DateTime);
                 // The next due date is always sent as null here. SaveMaster sets it later through
                 // UpdateSIPNextDate.
-                parameters[18].Value = System.DBNull.Value;
-                parameters[19] = new SqlParameter("@distID", SqlDbType.SmallInt);
-                parameters[19].Value = sipRow["DistID"];
-                parameters[20] = new SqlParameter("@isAutoCrea", SqlDbType.Bit);
-                parameters[20].Value = sipRow["IsAutoCrea"];
-                parameters[21] = new SqlParameter("@remarks", SqlDbType.VarChar, 100);
-                parameters[21].Value = sipRow["Remarks"];
-                parameters[22] = new SqlParameter("@ModiBy", SqlDbType.Int);
-                parameters[22].Value = sipRow["ModiBy"];
-                parameters[23] = new SqlParameter("@diviOpti", SqlDbType.TinyInt);
-                parameters[23].Value = sipRow["DiviOpti"];
-                parameters[24] = new SqlParameter("@diviRemiBy", SqlDbType.TinyInt);
-                parameters[24].Value = sipRow["DiviRemiBy"];
-                parameters[25] = new SqlParameter("@sweeFundID", SqlDbType.Int);
-                parameters[25].Value = sipRow["SweeFundID"];
+                parameters[SIP_SAVE_NEXT_SIP_DATE].Value = System.DBNull.Value;
+                parameters[SIP_SAVE_DIST_ID] = new SqlParameter("@distID", SqlDbType.SmallInt);
+                parameters[SIP_SAVE_DIST_ID].Value = sipRow["DistID"];
+                parameters[SIP_SAVE_IS_AUTO_CREATED] = new SqlParameter("@isAutoCrea", SqlDbType.Bit);
+                parameters[SIP_SAVE_IS_AUTO_CREATED].Value = sipRow["IsAutoCrea"];
+                parameters[SIP_SAVE_REMARKS] = new SqlParameter("@remarks", SqlDbType.VarChar, 100);
+                parameters[SIP_SAVE_REMARKS].Value = sipRow["Remarks"];
+                parameters[SIP_SAVE_MODIFY_BY] = new SqlParameter("@ModiBy", SqlDbType.Int);
+                parameters[SIP_SAVE_MODIFY_BY].Value = sipRow["ModiBy"];
+                parameters[SIP_SAVE_DIVI_OPTI] = new SqlParameter("@diviOpti", SqlDbType.TinyInt);
+                parameters[SIP_SAVE_DIVI_OPTI].Value = sipRow["DiviOpti"];
+                parameters[SIP_SAVE_DIVI_REMI_BY] = new SqlParameter("@diviRemiBy", SqlDbType.TinyInt);
+                parameters[SIP_SAVE_DIVI_REMI_BY].Value = sipRow["DiviRemiBy"];
+                parameters[SIP_SAVE_SWEEP_FUND] = new SqlParameter("@sweeFundID", SqlDbType.Int);
+                parameters[SIP_SAVE_SWEEP_FUND].Value = sipRow["SweeFundID"];
                 // Input-output parameters are read back after execution: a non-empty message
                 // signals failure, and the ID carries the inserted key.
-                parameters[26] = new SqlParameter("@errorMessage", SqlDbType.VarChar, 250);
-                parameters[26].Direction = ParameterDirection.InputOutput;
-                parameters[26].Value = System.DBNull.Value;
-                parameters[27] = new SqlParameter("@sipID", SqlDbType.Int);
-                parameters[27].Direction = ParameterDirection.InputOutput;
-                parameters[27].Value = sipID;
-                parameters[28] = new SqlParameter("@CeasDate", SqlDbType.DateTime);
-                parameters[28].Value = sipRow["CeasDate"];
-                parameters[29] = new SqlParameter("@SIPDay", SqlDbType.TinyInt);
-                parameters[29].Value = sipRow["SIPDay"];
-                parameters[30] = new SqlParameter("@RegiTranNumb", SqlDbType.VarChar, 50);
+                parameters[SIP_SAVE_ERROR_MESSAGE] = new SqlParameter("@errorMessage", SqlDbType.VarChar, 250);
+                parameters[SIP_SAVE_ERROR_MESSAGE].Direction = ParameterDirection.InputOutput;
+                parameters[SIP_SAVE_ERROR_MESSAGE].Value = System.DBNull.Value;
+                parameters[SIP_SAVE_SIP_ID] = new SqlParameter("@sipID", SqlDbType.Int);
+                parameters[SIP_SAVE_SIP_ID].Direction = ParameterDirection.InputOutput;
+                parameters[SIP_SAVE_SIP_ID].Value = sipID;
+                parameters[SIP_SAVE_CEASE_DATE] = new SqlParameter("@CeasDate", SqlDbType.DateTime);
+                parameters[SIP_SAVE_CEASE_DATE].Value = sipRow["CeasDate"];
+                parameters[SIP_SAVE_SIP_DAY] = new SqlParameter("@SIPDay", SqlDbType.TinyInt);
+                parameters[SIP_SAVE_SIP_DAY].Value = sipRow["SIPDay"];
+                parameters[SIP_SAVE_REGI_TRAN_NUMB] = new SqlParameter("@RegiTranNumb", SqlDbType.VarChar, 50);
                 // Optional columns are read only when the row's table has them, so callers with
                 // older column sets still work.
-                parameters[30].Value = sipRow.Table.Columns.Contains("RegiTranNumb") ? sipRow["RegiTranNumb"] : DBNull.Value;
-                parameters[31] = new SqlParameter("@EntrMode", SqlDbType.TinyInt);
-                parameters[31].Value = sipRow["EntrMode"];
-                parameters[32] = new SqlParameter("@BrokRateOffe", SqlDbType.Decimal, 9);
-                parameters[32].Value = sipRow["BrokRateOffe"];
-                parameters[33] = new SqlParameter("@CalcOn", SqlDbType.TinyInt);
-                parameters[33].Value = sipRow["CalcOn"];
-                parameters[34] = new SqlParameter("@Objective", SqlDbType.VarChar);
-                parameters[34].Value = sipRow["Objective"];
-                parameters[35] = new SqlParameter("@IHNo", SqlDbType.VarChar, 25);
+                parameters[SIP_SAVE_REGI_TRAN_NUMB].Value = sipRow.Table.Columns.Contains("RegiTranNumb") ? sipRow["RegiTranNumb"] : DBNull.Value;
+                parameters[SIP_SAVE_ENTR_MODE] = new SqlParameter("@EntrMode", SqlDbType.TinyInt);
+                parameters[SIP_SAVE_ENTR_MODE].Value = sipRow["EntrMode"];
+                parameters[SIP_SAVE_BROKERAGE_RATE] = new SqlParameter("@BrokRateOffe", SqlDbType.Decimal, 9);
+                parameters[SIP_SAVE_BROKERAGE_RATE].Value = sipRow["BrokRateOffe"];
+                parameters[SIP_SAVE_CALCULATE_ON] = new SqlParameter("@CalcOn", SqlDbType.TinyInt);
+                parameters[SIP_SAVE_CALCULATE_ON].Value = sipRow["CalcOn"];
+                parameters[SIP_SAVE_OBJECTIVE] = new SqlParameter("@Objective", SqlDbType.VarChar);
+                parameters[SIP_SAVE_OBJECTIVE].Value = sipRow["Objective"];
+                parameters[SIP_SAVE_IHNO] = new SqlParameter("@IHNo", SqlDbType.VarChar, 25);
                 // When the column exists but holds DBNull, Value is left unassigned, unlike the
                 // Status and UploadFileLogID blocks, which assign DBNull.Value explicitly.
                 if (sipRow.Table.Columns.Contains("IHNo"))
                 {
                     if (sipRow["IHNo"] != System.DBNull.Value)
-                        parameters[35].Value = sipRow["IHNo"];
+                        parameters[SIP_SAVE_IHNO].Value = sipRow["IHNo"];
                 }
                 else
-                    parameters[35].Value = DBNull.Value;
-                parameters[36] = new SqlParameter("@RegiID", SqlDbType.Int);
+                    parameters[SIP_SAVE_IHNO].Value = DBNull.Value;
+                parameters[SIP_SAVE_REGIID] = new SqlParameter("@RegiID", SqlDbType.Int);
                 if (sipRow.Table.Columns.Contains("RegiID"))
                 {
                     if (sipRow["RegiID"] != System.DBNull.Value)
-                        parameters[36].Value = sipRow["RegiID"];
+                        parameters[SIP_SAVE_REGIID].Value = sipRow["RegiID"];
                 }
                 else
-                    parameters[36].Value = DBNull.Value;
+                    parameters[SIP_SAVE_REGIID].Value = DBNull.Value;
 
-                parameters[37] = new SqlParameter("@RegiFundCode", SqlDbType.VarChar, 15);
+                parameters[SIP_SAVE_REGIFUNDCODE] = new SqlParameter("@RegiFundCode", SqlDbType.VarChar, 15);
                 if (sipRow.Table.Columns.Contains("RegiFundCode"))
                 {
                     if (sipRow["RegiFundCode"] != System.DBNull.Value)
-                        parameters[37].Value = sipRow["RegiFundCode"];
+                        parameters[SIP_SAVE_REGIFUNDCODE].Value = sipRow["RegiFundCode"];
                 }
                 else
-                    parameters[37].Value = DBNull.Value;
+                    parameters[SIP_SAVE_REGIFUNDCODE].Value = DBNull.Value;
 
-                parameters[38] = new SqlParameter("@SIPDay2", SqlDbType.TinyInt);
+                parameters[SIP_SAVE_SIP_DAY2] = new SqlParameter("@SIPDay2", SqlDbType.TinyInt);
                 if (sipRow.Table.Columns.Contains("SIPDay2"))
                 {
                     if (sipRow["SIPDay2"] != System.DBNull.Value)
-                        parameters[38].Value = sipRow["SIPDay2"];
+                        parameters[SIP_SAVE_SIP_DAY2].Value = sipRow["SIPDay2"];
                 }
                 else
-                    parameters[38].Value = DBNull.Value;
+                    parameters[SIP_SAVE_SIP_DAY2].Value = DBNull.Value;
 
-                parameters[39] = new SqlParameter("@SIPDay3", SqlDbType.TinyInt);
+                parameters[SIP_SAVE_SIP_DAY3] = new SqlParameter("@SIPDay3", SqlDbType.TinyInt);
                 if (sipRow.Table.Columns.Contains("SIPDay3"))
                 {
                     if (sipRow["SIPDay3"] != System.DBNull.Value)
-                        parameters[39].Value = sipRow["SIPDay3"];
+                        parameters[SIP_SAVE_SIP_DAY3].Value = sipRow["SIPDay3"];
                 }
                 else
-                    parameters[39].Value = DBNull.Value;
+                    parameters[SIP_SAVE_SIP_DAY3].Value = DBNull.Value;
 
                 parameters[SIP_SAVE_SIP_DAY4] = new SqlParameter("@SIPDay4", SqlDbType.TinyInt);
                 if (sipRow.Table.Columns.Contains("SIPDay4"))
@@ -868,8 +868,8 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 else
                     parameters[SIP_SAVE_SIP_DAY6].Value = DBNull.Value;
                 dataLibrary.ExecuteNonQuery(trans, CommandType.StoredProcedure, sqlText, parameters);
-                errorMessage = Convert.ToString(parameters[26].Value);
-                sipRow["SIPID"] = sipID = Convert.ToInt32(parameters[27].Value);
+                errorMessage = Convert.ToString(parameters[SIP_SAVE_ERROR_MESSAGE].Value);
+                sipRow["SIPID"] = sipID = Convert.ToInt32(parameters[SIP_SAVE_SIP_ID].Value);
                 paramValArr[0] = errorMessage;
                 paramValArr[1] = sipID;
                 return paramValArr;

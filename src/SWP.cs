@@ -506,66 +506,66 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                             DBSettings.DBObjectOwner + ".spSWPSave ";
 
                 #region SettingSWPParameter
-                parameters[0] = new SqlParameter("@fundID", SqlDbType.Int);
-                parameters[0].Value = swpRow["FundID"];
+                parameters[FUND_ID] = new SqlParameter("@fundID", SqlDbType.Int);
+                parameters[FUND_ID].Value = swpRow["FundID"];
 
-                parameters[1] = new SqlParameter("@foliID", SqlDbType.Int);
-                parameters[1].Value = swpRow["FoliID"];
+                parameters[FOLIO_ID] = new SqlParameter("@foliID", SqlDbType.Int);
+                parameters[FOLIO_ID].Value = swpRow["FoliID"];
 
-                parameters[2] = new SqlParameter("@starDate", SqlDbType.SmallDateTime);
-                parameters[2].Value = swpRow["StarDate"];
+                parameters[START_DATE] = new SqlParameter("@starDate", SqlDbType.SmallDateTime);
+                parameters[START_DATE].Value = swpRow["StarDate"];
 
-                parameters[3] = new SqlParameter("@endDate", SqlDbType.SmallDateTime);
-                parameters[3].Value = swpRow["EndDate"];
+                parameters[END_DATE] = new SqlParameter("@endDate", SqlDbType.SmallDateTime);
+                parameters[END_DATE].Value = swpRow["EndDate"];
 
-                parameters[4] = new SqlParameter("@withType", SqlDbType.TinyInt);
-                parameters[4].Value = swpRow["WithType"];
+                parameters[WITH_TYPE] = new SqlParameter("@withType", SqlDbType.TinyInt);
+                parameters[WITH_TYPE].Value = swpRow["WithType"];
 
-                parameters[5] = new SqlParameter("@exitLoad", SqlDbType.Decimal, 9);
-                parameters[5].Value = swpRow["ExitLoad"];
+                parameters[EXIT_LODE] = new SqlParameter("@exitLoad", SqlDbType.Decimal, 9);
+                parameters[EXIT_LODE].Value = swpRow["ExitLoad"];
 
-                parameters[6] = new SqlParameter("@frequency", SqlDbType.Char, 1);
-                parameters[6].Value = swpRow["Frequency"];
+                parameters[FREQUENCY] = new SqlParameter("@frequency", SqlDbType.Char, 1);
+                parameters[FREQUENCY].Value = swpRow["Frequency"];
 
-                parameters[7] = new SqlParameter("@noOfInst", SqlDbType.SmallInt);
-                parameters[7].Value = swpRow["NoOfInst"];
+                parameters[NO_OF_INSTALLMENT] = new SqlParameter("@noOfInst", SqlDbType.SmallInt);
+                parameters[NO_OF_INSTALLMENT].Value = swpRow["NoOfInst"];
 
-                parameters[8] = new SqlParameter("@withBasi", SqlDbType.TinyInt);
-                parameters[8].Value = swpRow["WithBasi"];
+                parameters[WITH_BASIS] = new SqlParameter("@withBasi", SqlDbType.TinyInt);
+                parameters[WITH_BASIS].Value = swpRow["WithBasi"];
 
-                parameters[9] = new SqlParameter("@withAmou", SqlDbType.Decimal, 9);
-                parameters[9].Value = swpRow["WithAmou"];
+                parameters[WITH_AMOUNT] = new SqlParameter("@withAmou", SqlDbType.Decimal, 9);
+                parameters[WITH_AMOUNT].Value = swpRow["WithAmou"];
 
-                parameters[10] = new SqlParameter("@withUnit", SqlDbType.Decimal, 9);
-                parameters[10].Value = swpRow["WithUnit"];
+                parameters[WITH_UNIT] = new SqlParameter("@withUnit", SqlDbType.Decimal, 9);
+                parameters[WITH_UNIT].Value = swpRow["WithUnit"];
 
-                parameters[11] = new SqlParameter("@nextSWPDate", SqlDbType.SmallDateTime);
-                parameters[11].Value = swpRow["NextSWPDate"];
+                parameters[NEXT_SWP_DATE] = new SqlParameter("@nextSWPDate", SqlDbType.SmallDateTime);
+                parameters[NEXT_SWP_DATE].Value = swpRow["NextSWPDate"];
 
-                parameters[12] = new SqlParameter("@remarks", SqlDbType.VarChar, 100);
-                parameters[12].Value = swpRow["Remarks"];
+                parameters[REMARKS] = new SqlParameter("@remarks", SqlDbType.VarChar, 100);
+                parameters[REMARKS].Value = swpRow["Remarks"];
 
-                parameters[13] = new SqlParameter("@isAutoCrea", SqlDbType.Bit);
-                parameters[13].Value = swpRow["IsAutoCrea"];
+                parameters[IS_AUTO_CREATED] = new SqlParameter("@isAutoCrea", SqlDbType.Bit);
+                parameters[IS_AUTO_CREATED].Value = swpRow["IsAutoCrea"];
 
-                parameters[14] = new SqlParameter("@ModiBy", SqlDbType.Int);
-                parameters[14].Value = swpRow["ModiBy"];
+                parameters[MODIFY_BY] = new SqlParameter("@ModiBy", SqlDbType.Int);
+                parameters[MODIFY_BY].Value = swpRow["ModiBy"];
 
-                parameters[15] = new SqlParameter("@errorMessage", SqlDbType.VarChar, 250);
-                parameters[15].Direction = ParameterDirection.InputOutput;
+                parameters[ERROR_MESSAGE] = new SqlParameter("@errorMessage", SqlDbType.VarChar, 250);
+                parameters[ERROR_MESSAGE].Direction = ParameterDirection.InputOutput;
 
-                parameters[16] = new SqlParameter("@swpID", SqlDbType.Int);
-                parameters[16].Direction = ParameterDirection.InputOutput;
-                parameters[16].Value = swpID;
+                parameters[SWP_ID] = new SqlParameter("@swpID", SqlDbType.Int);
+                parameters[SWP_ID].Direction = ParameterDirection.InputOutput;
+                parameters[SWP_ID].Value = swpID;
 
                 #endregion
 
                 dataLibrary.ExecuteNonQuery(trans, CommandType.StoredProcedure, strSPName, parameters);
 
-                message = Convert.ToString(parameters[15].Value);
+                message = Convert.ToString(parameters[ERROR_MESSAGE].Value);
                 // The id returned by the procedure replaces the row's value, so a new plan gets
                 // its generated id.
-                swpRow["SWPID"] = swpID = Convert.ToInt32(parameters[16].Value);
+                swpRow["SWPID"] = swpID = Convert.ToInt32(parameters[SWP_ID].Value);
 
                 dbParameters = new Shared.DBParameters();
                 dbParameters.Add(new Shared.DBParameter("Message", message));
