@@ -94,14 +94,12 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 			string	message			= ""; 
 			SqlClient.SqlParameter[] parameterList= null;
 			AppException.ErrorCollection errors	= null;
-			object[] primaryData				= null;
 
 			try
 			{       
 					procedureName	= DBSettings.AppDBName(this.dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spDistributorSave ";
 					parameterList	= new SqlClient.SqlParameter[16];
 					errors			= new AppException.ErrorCollection();
-					primaryData		= new object[2];
 
 					// A null DistID is sent as 0, and the procedure treats that as an insert.
 					// @distributorID is SmallInt, so ids above 32767 do not fit.
@@ -186,7 +184,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 			{
 				parameterList		= null;
 				errors				= null;
-				primaryData			= null;
 			}
 			return returnValue;
 		}
@@ -203,7 +200,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             string procedureName = "";
             string message = "";
             IDbDataParameter[] parameterList = null;
-            object[] primaryData = null;
             AppException.ErrorCollection errors = null;
             IDbTransaction transaction = null;
             IDbConnection connection = null;
@@ -212,7 +208,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             {
 
                 parameterList = new SqlClient.SqlParameter[2];
-                primaryData = new object[2];
                 errors = new AppException.ErrorCollection();
 
                 procedureName = DBSettings.AppDBName(this.dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spDistributorTransactionCount ";
@@ -262,7 +257,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                     if (transaction != null) transaction.Rollback();
                 }
                 parameterList = null;
-                primaryData = null;
                 if (transaction != null) transaction.Dispose();
                 if (connection != null) connection.Close();
             }

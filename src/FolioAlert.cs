@@ -213,13 +213,11 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 			string errorMessage						= "";
 		
 			IDbDataParameter[] parameters					= null;
-			object[] noError								= null;
 			ErrorCollection errors							= null;
 			try
 			{
 				//Construct Parameters
 				parameters							 = new IDbDataParameter[9];
-				noError								 = new object[2];
 				errors								 = new ErrorCollection();
 
 				if(folioAlertRow["FoliAlerID"]==System.DBNull.Value)
@@ -298,7 +296,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 			finally
 			{
 				parameters							= null;
-				noError								= null;
 			}
 			return result;
 		}

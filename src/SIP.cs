@@ -223,22 +223,16 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         {
             IDbTransaction trans = null;
             IDbConnection connection = null;
-            StringBuilder stringBuilder = null;
             Int32 sipID = 0, dayCount = 0, cnt = 0, dueDay = 0;
             Boolean retValue = false, rollback = false;
             DateTime sipStartDate, sipNextDueDate;
-            object[] paramValArr = null;
             object[] outParamValArr = null;
-            IDbDataParameter[] parameters = null;
             ErrorCollection userMessage = null;
             Bralerio.Shared.VMGold.MF.SaveTransactionStatus oStatus = Bralerio.Shared.VMGold.MF.SaveTransactionStatus.Pending;
             int sipUploadFileLogID = 0;
             object sipIDBeforeSave = sipRow["SIPID"];
             try
             {
-                stringBuilder = new StringBuilder();
-                paramValArr = new object[2];
-                parameters = new IDbDataParameter[22];
                 userMessage = new ErrorCollection();
                 connection = dataLibrary.GetConnection();
                 trans = connection.BeginTransaction();
@@ -506,7 +500,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 {
                     connection.Close();
                 }
-                parameters = null;
             }
             retValue = true;
             return retValue;

@@ -215,17 +215,14 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             bool saveStatus = false;
             int stpID = 0;
             object stpIDBeforeSave = stpRow["STPID"];
-            string sqlStrSave = "";
             string errorString = "";
             SaveTransactionStatus saveTransactionStatus;
-            IDbDataParameter[] dbParams = null;
             ErrorCollection errCollection = null;
             object[] result = null;
             try
             {
 
                 //Create instances
-                dbParams = new IDbDataParameter[BROK_FROM];
                 errCollection = new ErrorCollection();
 
                 // BeginTransaction is called on this connection straight away, so GetConnection
@@ -400,7 +397,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 {
                     stpRow["STPID"] = stpIDBeforeSave;
                 }
-                dbParams = null;
                 errCollection = null;
                 result = null;
             }

@@ -305,7 +305,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             int swpId = 0;
             object swpIDBeforeSave = swpRow["SWPID"];
             string message = "";
-            string warningMessage = "";
 
             SaveTransactionStatus saveTransactionsStatus;
             Bralerio.Shared.DBParameters dBParameters = null;

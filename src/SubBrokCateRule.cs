@@ -161,7 +161,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
             try
             {
-                string strSPName = "";
                 IDbConnection con = null;
                 IDbDataParameter[] parameters = new IDbDataParameter[1];
                 con = dataLibrary.GetConnection();
