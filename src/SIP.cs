@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Data.OleDb;
-using System.Text;
 
 using Bralerio.Shared;
 using Bralerio.Shared.DataAccess;
